@@ -252,3 +252,24 @@ public class ColorManager : MonoBehaviour {
 
 }
 }
+
+public enum GAType {
+SetCar,//*garage button sets the body*//
+SetBase,//*sets the base*//
+SetWheels,//*sets the wheels*//
+SetNitro,//*sets the nitro*//
+SetPaint,//*sets the paint*//
+SetColor//*sets the colors*//
+}
+public enum StatType {
+Speed,//*MaxSpeed*//
+Accel,//*MaxTorque*//
+Control,//*SteerHelperStr*//
+Friction,//*WheelStiffness*//
+NBust,//*NitroBust*//
+NCapacity//*NitroCapacity*//
+}
+public enum PopUpType {
+Price,//*race prize popup*//
+Stats//*garage part stats popup*//
+}

@@ -397,18 +397,18 @@ public class PatchPoint : MonoBehaviour
 		else cars[carIndex].AIScript.WaitPlayer = false;
 		// The total passed to the UI counts every AI car plus the player.
 		if (UICore.UICoreScript) UICore.UICoreScript.SetPlace(PlayerPlace, UnityScript.Lang.Extensions.get_length((System.Array) Cars) + 1);
+		if (UICore.UICoreScript) UICore.UICoreScript.ToggleWrongWay(PlayerWrongWay);
 	}
 	
 	/// <summary>
-	/// Returns true when the car is ahead of the player. A higher lap wins first. The same waypoint
-	/// with a smaller distance counts as ahead even before laps are compared as equal. On equal
-	/// laps, the waypoint indices decide, and the half-lap flags correct for one side having
-	/// wrapped past the start.
+	/// Returns true when the car is ahead of the player. A higher lap wins first. On equal laps, the
+	/// same waypoint with a smaller distance counts as ahead; otherwise the waypoint indices decide,
+	/// and the half-lap flags correct for one side having wrapped past the start.
 	/// </summary>
 	public virtual bool SetPlayerPlace(AbstractCar Car)
 	{
 		if (Car.Lap > PlayerLap) return true;
-		else if (Car.pointIndex == PlayerPointIndex && Car.pointDist < PlayerDistance) return true;
+		else if (Car.Lap == PlayerLap && Car.pointIndex == PlayerPointIndex && Car.pointDist < PlayerDistance) return true;
 		else if (Car.Lap == PlayerLap)
 		{
 			if (Car.pointIndex > PlayerPointIndex)

@@ -851,14 +851,14 @@ public class UICore : MonoBehaviour
     }
 
     /// <summary>
-    /// Same split as SetRaceTime but the last field is tenths, still padded to two digits: 75.5
-    /// seconds gives a = 1, b = 15, c = 5, so "01:15:05".
+    /// Same split as SetRaceTime, with hundredths in the last field: 75.5 seconds gives a = 1,
+    /// b = 15, c = 50, so "01:15:50".
     /// </summary>
     public virtual void SetLapTime(float CurTime)
     {
         int a = ((int)(Mathf.FloorToInt(CurTime / 60)));
         int b = ((int)(Mathf.FloorToInt(CurTime - a * 60)));
-        int c = ((int)(Mathf.FloorToInt((CurTime - a * 60 - b) * 10)));
+        int c = ((int)(Mathf.FloorToInt((CurTime - a * 60 - b) * 100)));
         string x = RuntimeServices.op_Addition(string.Empty, a);
         string y = RuntimeServices.op_Addition(string.Empty, b);
         string z = RuntimeServices.op_Addition(string.Empty, c);
@@ -1035,8 +1035,8 @@ public class UICore : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays MusicTracks[MusicIndex] and advances the index, wrapping to 1 once it reaches length
-    /// minus one. With four tracks the indexes played run 1, 2, 1, 2 and so on.
+    /// Plays MusicTracks[MusicIndex] and advances the index, wrapping to 1 after the last track.
+    /// With four tracks the indexes played run 1, 2, 3, 1 and so on.
     /// </summary>
     public virtual void RaceMusic()
     {
@@ -1046,7 +1046,7 @@ public class UICore : MonoBehaviour
 
         MusicIndex += 1;
 
-        if (MusicIndex >= Extensions.get_length((System.Array)(MusicTracks)) - 1)
+        if (MusicIndex >= Extensions.get_length((System.Array)(MusicTracks)))
             MusicIndex = 1;
     }
 
