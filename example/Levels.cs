@@ -71,7 +71,7 @@ public static class Levels
 		Add<TriggerFinish>(Box(Obj("Finish"), new Vector3(5, 1, -80), new Vector3(2, 4, 60)).gameObject);
 		Add<TriggerReset>(Box(Obj("Reset"), new Vector3(0, 1, 0), new Vector3(20, 4, 20)).gameObject);
 		foreach (var z in new[] { -105f, 105f })
-			Box(Obj(z < 0 ? "Wall1" : "Wall2"), new Vector3(0, 1, z), new Vector3(60, 2, 1)).gameObject.layer = WallLayer;
+			Box(Obj(z < 0 ? "Wall1" : "Wall2"), new Vector3(0, 3, z), new Vector3(60, 6, 1)).gameObject.layer = WallLayer;
 
 		var start = points[0].transform;
 		Car("Player", true, -15, -86, 2, 3, 2, start);
@@ -79,7 +79,9 @@ public static class Levels
 
 		var camera = Obj("Main Camera", null, -25, 3, -86);
 		Add<Camera>(camera);
-		Add<PlayerCamera>(camera).CollisionMask = 1 << WallLayer;
+		var follow = Add<PlayerCamera>(camera);
+		follow.CollisionMask = 1 << WallLayer;
+		follow.Damping = 10;
 		Add<DirectionArrow>(Obj("DirectionArrow", null, -15, 3, -86));
 		Add<ScreenshotTakerPro>(Obj("Screenshots"));
 	}

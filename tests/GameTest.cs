@@ -39,9 +39,10 @@ public abstract class GameTest : IDisposable
 		Run(button.StartsWith("Single") ? "send OpenSingleRace" : "send OpenChampionship", "frames 2", "click " + button, "frames 205");
 	}
 
-	/// <summary>Puts a car where physics would take it, facing along the track, for one frame.</summary>
+	/// <summary>Puts a car at rest where physics would take it, facing along the track, for some frames.</summary>
 	protected static void Place(Transform car, float x, float z, float yaw = 90, int frames = 1)
 	{
+		car.GetComponent<Rigidbody>().velocity = Vector3.zero;
 		car.position = new Vector3(x, 0.5f, z);
 		car.rotation = Quaternion.Euler(0, yaw, 0);
 		Frames(frames);

@@ -36,4 +36,305 @@ public class JobTests : GameTest
 		Assert.True(Core.saveData.GarageSlots.Single(s => s.TransformName == "Body1").isActive);
 		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
 	}
+
+	[Fact]
+	public void J2_UIStart()
+	{
+		ToMenu();
+		Assert.True(Active("WinMainMenu"));
+		Assert.False(Active("WinLoading") || Active("RaceUI") || Active("WinGarage"));
+		Assert.Equal(Core.DefaultPlayerCar.MaxSpeed, Core.saveData.PlayerCar.MaxSpeed);
+		Assert.True(Get<AudioSource>("UI").isPlaying);
+		Assert.Equal("MenuMusic", Get<AudioSource>("UI").clip.name);
+		Run("send OpenChampionship", "frames 2", "click Championship1", "frames 5", "send OpenMainMenu", "frames 3");
+		Assert.NotNull(Obj("MainMenu"));
+		Assert.Single(Object.FindObjectsOfType(typeof(UICore)));
+	}
+
+	[Fact]
+	public void J3_Menus()
+	{
+		ToMenu();
+		foreach (var (message, panel) in new[] { ("OpenSettings", "WinSettings"), ("OpenProfile", "WinProfile"), ("OpenSingleRace", "WinSingleRace"), ("OpenChampionship", "WinChampionship"), ("OpenGarage", "WinGarage"), ("OpenMainMenu", "WinMainMenu") })
+		{
+			Run("send " + message, "frames 3");
+			Assert.True(Active(panel), panel);
+			Assert.Single(new[] { "WinMainMenu", "WinSettings", "WinProfile", "WinSingleRace", "WinChampionship", "WinGarage" }, Active);
+		}
+		Run("send ExitGame");
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void J4_Settings()
+	{
+		ToMenu();
+		Run("send SetMasterVolume 0.3", "send SetMusicVolume 0.2");
+		Assert.Equal(0.3f, AudioListener.volume);
+		Assert.Equal(0.2f, Get<AudioSource>("UI").volume);
+
+		ToRace();
+		var camera = Obj("Main Camera").transform;
+		Run("axis Mouse X 1", "frames 10");
+		Assert.Equal(90, camera.eulerAngles.y, 0.5f);
+		Run("send ToggleFreeCamera true", "frames 10");
+		Assert.NotEqual(90, camera.eulerAngles.y, 5f);
+		Run("send ToggleFreeCamera false", "frames 10");
+		Assert.NotEqual(90, camera.eulerAngles.y, 5f);
+		Run("key ResetCamera", "frames 50");
+		Assert.Equal(90, camera.eulerAngles.y, 0.5f);
+	}
+
+	[Fact]
+	public void J5_RaceStart()
+	{
+		ToMenu();
+		Run("send OpenChampionship", "frames 2", "hover Championship1");
+		Assert.True(Active("PopUpPrice"));
+		Assert.Equal("ico_body2", Get<UISprite>("PriceIco").spriteName);
+		Run("click Championship1");
+		Assert.False(Active("PopUpPrice"));
+		Assert.Same(Get<UIButtonRace>("Championship1").CurRaceSettings, Core.CurRaceSettings);
+		Run("frames 10");
+		Assert.NotNull(Obj("Start"));
+		Assert.True(Active("RaceUI"));
+		Assert.Equal("RaceMusic1", Get<AudioSource>("UI").clip.name);
+		Assert.True(Get<AudioSource>("UI").isPlaying);
+		Run("frames 50");
+		Assert.True(Active("StartNum3"));
+		Run("frames 50");
+		Assert.True(Active("StartNum2"));
+		Run("frames 50");
+		Assert.True(Active("StartNum1"));
+		Assert.False(Track.bSrartRace);
+		Run("frames 50");
+		Assert.True(Active("StartNumGo"));
+		Assert.True(Track.bSrartRace);
+	}
+
+	/// <summary>The player stepped past waypoints 2, 4, 6 and 8, then through the finish line.</summary>
+	static void DriveLap()
+	{
+		foreach (var i in new[] { 2, 4, 6, 8 })
+		{
+			float yaw = 90 - 36 * i;
+			var point = Obj("Point" + i).transform.position - Quaternion.Euler(0, yaw, 0) * Vector3.forward * 2;
+			Place(Player, point.x, point.z, yaw);
+		}
+		Place(Player, 0, -80);
+		Place(Player, 5, -80);
+	}
+
+	[Fact]
+	public void J6_RaceTracking()
+	{
+		ToRace();
+		Assert.Equal("1/2", Label("LapLabel"));
+		Place(Player, 0, -80);
+		Place(Player, 5, -80);
+		Assert.Equal(1, Track.PlayerLap);
+		Assert.True(Active("LapNum1"));
+		Assert.Equal("00:00:00", Label("BestLapTimeLabel"));
+
+		Place(Player, 20, -80, 90, 10);
+		Run("axis Vertical -1", "frames 100");
+		Assert.True(Active("WrongWayBar"));
+		Run("axis Vertical 0");
+		Place(Player, 22, -78, 70, 5);
+		Assert.False(Active("WrongWayBar"));
+
+		DriveLap();
+		Assert.Equal("2/2", Label("LapLabel"));
+		Assert.True(Active("LapNumLast"));
+		Assert.NotEqual("00:00:00", Label("BestLapTimeLabel"));
+		Assert.StartsWith("00:0", Label("RaceTimeLabel"));
+		Assert.Equal(Track.PlayerPlace.ToString(), Label("PlaceLabel"));
+
+		DriveLap();
+		Assert.True(Active("FinishBar"));
+		Assert.False(Track.bSrartRace);
+		Run("frames 101");
+		Assert.True(Active("WinStats"));
+		Assert.False(Active("RaceUI"));
+	}
+
+	[Fact]
+	public void J7_AICars()
+	{
+		ToRace();
+		var ai = (AI)Get<CarManager>("AI2").CurentBase.GetComponent(typeof(AI));
+		Assert.Same(Core.CurRaceSettings.AISettings[1], ai.Difficulty);
+		var start = ai.transform.position;
+		Run("frames 100");
+		Assert.True(Vector3.Distance(start, ai.transform.position) > 5);
+		Assert.True(ai.WaitPlayer);
+		Run("frames 1500");
+		Assert.All(Track.Cars, car => Assert.True(car.Lap >= 2));
+		Assert.All(Track.Cars, car => Assert.True(car.AIScript.Speed <= car.AIScript.Difficulty.SpeedMax + 1));
+		Assert.Equal("4", Label("PlaceLabel"));
+	}
+
+	[Fact]
+	public void J8_Triggers()
+	{
+		ToRace();
+		var ai = Track.Cars[0];
+		Place(ai.transform, 0, -80);
+		Place(ai.transform, 5, -80);
+		Assert.Equal(1, ai.Lap);
+
+		Place(Player, 0, -15, 0);
+		Get<Rigidbody>(Player.name).velocity = Vector3.forward * 10;
+		Run("frames 20");
+		Assert.Equal(Track.PlayerCurentPoint.position + Vector3.up * 0.5f, Player.position);
+		Assert.Equal(Vector3.zero, Get<Rigidbody>(Player.name).velocity);
+		Assert.True(Active("OutOfTrackBar"));
+	}
+
+	[Fact]
+	public void J9_CarAssembly()
+	{
+		ToMenu();
+		Run("send OpenGarage", "frames 3", "click Base1", "click Body1", "click Wheels1", "click Nitro1", "click Paint1", "click Color1", "frames 2");
+		var draft = Get<CarManager>("CarDraft");
+		Assert.Equal("CarDraftBase1", draft.CurentBase.name);
+		Assert.Same(draft.CurentBase, Obj("CarDraftModel1").transform.parent);
+		Assert.True(Active("CarDraftModel1") && Active("CarDraftWheelSet1B") && Active("CarDraftNitroSet1B"));
+		Assert.False(Active("CarDraftModel0") || Active("CarDraftWheelSet1A"));
+		var material = Get<MeshRenderer>("CarDraftModel1").material;
+		Assert.Equal("Paint1", material.GetTexture("_Mask").name);
+		Assert.Equal(Color.blue, material.GetColor("_Color_R"));
+
+		Run("send OpenChampionship", "frames 2", "click Championship1", "frames 5");
+		var player = Get<CarManager>("Player");
+		Assert.Equal("PlayerBase1", player.CurentBase.name);
+		Assert.True(Active("PlayerModel1") && Active("PlayerWheelSet1B"));
+		var car = (CarController)player.CurentBase.GetComponent(typeof(CarController));
+		Assert.Equal(80 + 120, car.MaxSpeed);
+		Assert.Equal(2500 + 4000, car.MaxTorque);
+		Assert.Equal(0.2f + 0.8f, car.WheelStiffness, 0.001f);
+		for (int i = 1; i <= 3; i++)
+		{
+			var ai = Get<CarManager>("AI" + i);
+			Assert.Equal("AI" + i + "Base" + ai.Car.BaseIndex, ai.CurentBase.name);
+			Assert.True(Active("AI" + i + "Model" + ai.Car.CarIndex));
+			Assert.Equal("Paint" + ai.Car.PaintIndex, Get<MeshRenderer>("AI" + i + "Model" + ai.Car.CarIndex).material.GetTexture("_Mask").name);
+		}
+	}
+
+	[Fact]
+	public void J10_Driving()
+	{
+		ToMenu();
+		Run("send OpenChampionship", "frames 2", "click Championship1", "axis Vertical 1", "frames 150");
+		var start = Player.position;
+		Run("frames 50");
+		Assert.Equal(start, Player.position);
+		Run("frames 20");
+		Assert.True(Player.position.x > start.x + 0.1f);
+		Assert.Equal(start.z, Player.position.z, 0.01f);
+		Run("frames 800");
+		Assert.Equal(160 / 3.6f, Track.PlayerSpeed, 0.01f);
+	}
+
+	[Fact]
+	public void J11_Nitro()
+	{
+		ToMenu();
+		Run("send OpenChampionship", "frames 2", "click Championship1", "frames 20");
+		var slider = Get<UISlider>("NitroMeter");
+		var flame = Obj("PlayerNitroFlame0");
+		float value = slider.sliderValue;
+		Run("frames 100");
+		Assert.Equal(value + 0.2f, slider.sliderValue, 0.01f);
+		Assert.False(Active("NitroTip"));
+		Run("frames 30");
+		Assert.True(Active("NitroTip"));
+		Run("frames 100");
+
+		Run("axis Vertical 1", "frames 240", "axis Vertical 0", "frames 300");
+		float speed = Track.PlayerSpeed;
+		Run("hold ToggleNitro", "frames 50");
+		Assert.True(flame.activeSelf);
+		Assert.True(Track.PlayerSpeed > speed + 1.5f);
+		Assert.True(PlayerCamera.MainCameraScript.fieldOfView > Track.PlayerSpeed * 6 + 1);
+		Assert.Equal(0.9f, slider.sliderValue, 0.01f);
+		Run("release ToggleNitro", "frames 1");
+		Assert.False(flame.activeSelf);
+	}
+
+	[Fact]
+	public void J12_Camera()
+	{
+		ToRace();
+		var camera = Obj("Main Camera").transform;
+		Run("frames 50");
+		var pivot = Player.Find("CameraPivot");
+		Assert.Equal(6.5f, Vector3.Distance(camera.position, pivot.position), 1f);
+		Assert.True(Player.InverseTransformPoint(camera.position).z < -4);
+		Run("axis Vertical 1", "frames 400");
+		Assert.True(PlayerCamera.MainCameraScript.fieldOfView > 100);
+
+		Run("axis Vertical 0");
+		Place(Player, 0, -101, 0, 60);
+		Assert.True(camera.position.z >= -104.6f);
+		Assert.True(camera.position.z < pivot.position.z);
+	}
+
+	[Fact]
+	public void J13_Gauges()
+	{
+		ToRace();
+		Run("axis Vertical 1", "frames 100");
+		float speed = Track.PlayerSpeed;
+		Assert.Equal(360 - speed * 4.5f, Obj("SpeedArrow").transform.localRotation.eulerAngles.z, 0.1f);
+		var arrow = Obj("DirectionArrow").transform;
+		Assert.True(Vector3.Angle(arrow.forward, Track.PlayerActualPoint.position - arrow.position) < 5);
+	}
+
+	[Fact]
+	public void J14_Pause()
+	{
+		ToRace();
+		Run("key Escape", "frames 1");
+		Assert.True(Active("WinPause"));
+		Assert.Equal(0, Time.timeScale);
+		float time = Track.RaceTime;
+		Run("frames 50");
+		Assert.Equal(time, Track.RaceTime);
+		Run("key Escape", "frames 1");
+		Assert.False(Active("WinPause"));
+		Assert.True(Active("RaceUI"));
+		Run("frames 5");
+		Assert.True(Track.RaceTime > time);
+
+		var track = Track;
+		Run("send RestartLevel", "frames 3");
+		Assert.False(track);
+		Assert.False(Track.bSrartRace);
+		Run("frames 205");
+		Assert.True(Track.bSrartRace);
+		Run("send OpenMainMenu", "frames 2");
+		Assert.NotNull(Obj("MainMenu"));
+		Assert.True(Active("WinMainMenu"));
+	}
+
+	[Fact]
+	public void J15_ResultsAndProgress()
+	{
+		ToRace();
+		Run("hold F1", "hold F4", "key Alpha2", "release F1", "release F4", "frames 130");
+		Assert.True(Active("WinStats") && Active("IcoCup2"));
+		Assert.Equal(Core.tRaceTime, Label("StatsRaceTimeLabel"));
+		Run("send OpenCurentModeWin", "frames 3");
+		Assert.True(Active("WinChampionship") && Active("Championship2"));
+		Assert.Contains("<CurentPlace>2</CurentPlace><TransformName>Championship1</TransformName>", Progress);
+		Assert.Equal("ico_price2sm", ((UISprite)Obj("Championship1").transform.Find("Cup").GetComponent(typeof(UISprite))).spriteName);
+		Run("send OpenGarage", "frames 3");
+		Assert.True(Active("Body2"));
+
+		Run("send OpenSingleRace", "frames 2", "click SingleRace1", "frames 205", "hold F1", "hold F4", "key Alpha1", "frames 130", "send OpenCurentModeWin", "frames 3");
+		Assert.True(Active("WinSingleRace"));
+		Assert.DoesNotContain("SingleRace1", Progress);
+	}
 }
