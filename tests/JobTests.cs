@@ -337,4 +337,92 @@ public class JobTests : GameTest
 		Assert.True(Active("WinSingleRace"));
 		Assert.DoesNotContain("SingleRace1", Progress);
 	}
+
+	[Fact]
+	public void J16_Garage()
+	{
+		ToMenu();
+		Run("send OpenGarage", "frames 3", "click Body1");
+		Assert.True(Get<UICheckbox>("Body1").Checked);
+		Assert.False(Get<UICheckbox>("Body0").Checked || Get<UIButtonGarage>("Body0").isActive);
+		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
+		Assert.Equal(80 + 100, Core.saveData.PlayerCar.MaxSpeed);
+		Run("frames 1");
+		Assert.Equal(0.8f, Get<UISlider>("GarageSpeedBar").sliderValue, 0.001f);
+		Assert.Equal(Color.blue, Get<UISprite>("Color1Line1").color);
+		Run("hover Base1");
+		Assert.True(Active("PopUpStats"));
+		Assert.Equal(2, Get<UIPopUp>("PopUpStats").YSize);
+		Assert.Equal(0.2f, Get<UISlider>("StatsBar1").sliderValue, 0.001f);
+		Run("leave Base1");
+		Assert.False(Active("PopUpStats"));
+
+		Program.Start(Folder);
+		ToMenu();
+		Run("send OpenGarage", "frames 3");
+		Assert.True(Get<UIButtonGarage>("Body1").isActive && Get<UICheckbox>("Body1").Checked);
+		Assert.False(Get<UIButtonGarage>("Body0").isActive);
+		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
+	}
+
+	[Fact]
+	public void J18_Screenshots()
+	{
+		var shots = Directory.CreateDirectory(Path.Combine(Folder, "screenshots"));
+		ToRace();
+		foreach (var (key, width, height) in new[] { ("P", 1280, 720), ("O", 5000, 2200) })
+		{
+			Run("key " + key);
+			var files = shots.GetFiles("*.png");
+			Assert.Equal(2, files.Length);
+			foreach (var file in files)
+			{
+				var png = File.ReadAllBytes(file.FullName);
+				Assert.Equal(width, png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19]);
+				Assert.Equal(height, png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]);
+				file.Delete();
+			}
+		}
+	}
+
+	[Fact]
+	public void J19_AutoHide()
+	{
+		ToMenu();
+		Run("send OpenChampionship", "frames 2", "click Championship1", "frames 60");
+		Assert.True(Active("StartNum3"));
+		Run("frames 50");
+		Assert.False(Active("StartNum3"));
+		Assert.NotNull(Obj("StartNum3"));
+
+		Get<AutoDisable>("OutOfTrackBar").bDestroy = true;
+		Run("frames 100");
+		Place(Player, 0, 0);
+		Assert.True(Active("OutOfTrackBar"));
+		Run("frames 190");
+		Assert.NotNull(Obj("OutOfTrackBar"));
+		Run("frames 20");
+		Assert.Null(Obj("OutOfTrackBar"));
+	}
+
+	[Fact]
+	public void J20_Music()
+	{
+		ToMenu();
+		var music = Get<AudioSource>("UI");
+		Assert.Equal("MenuMusic", music.clip.name);
+		foreach (var track in new[] { "RaceMusic1", "RaceMusic2", "RaceMusic3", "RaceMusic1" })
+		{
+			Run("send OpenSingleRace", "frames 2", "click SingleRace1", "frames 3");
+			Assert.False(music.isPlaying);
+			Run("frames 5");
+			Assert.True(music.isPlaying);
+			Assert.Equal(track, music.clip.name);
+			Run("send OpenMainMenu", "frames 2");
+			Assert.Equal("MenuMusic", music.clip.name);
+		}
+		Run("send OpenSingleRace", "frames 2", "click SingleRace1", "frames 205", "hold F1", "hold F4", "key Alpha1", "frames 110");
+		Assert.True(Active("WinStats"));
+		Assert.Equal(0.25f, music.volume);
+	}
 }
