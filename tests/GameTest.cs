@@ -12,10 +12,13 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest() => Program.Start(Folder);
 
+	/// <summary>Ends the game; the scripts must have logged no error or exception.</summary>
 	public void Dispose()
 	{
+		var errors = string.Join("\n", Engine.Errors);
 		Engine.Reset();
 		Directory.Delete(Folder, true);
+		Assert.Equal("", errors);
 	}
 
 	protected static void Run(params string[] commands) { foreach (var c in commands) Program.Run(c); }
