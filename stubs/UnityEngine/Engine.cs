@@ -97,6 +97,7 @@ namespace UnityEngine
 		static void Load(string name)
 		{
 			foreach (var g in LiveObjects().Where(g => g.transform.parent is null && !g.kept).ToList()) DestroyNow(g);
+			objects.RemoveAll(g => g.destroyed);
 			Application.loadedLevelNameField = name;
 			Application.loadedLevelIndex = levels.IndexOf(name);
 			int before = objects.Count;
