@@ -454,5 +454,5 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer }
-	public enum KeyCode { None, Space, Return, Escape, Alpha1, Alpha2, Alpha3, Alpha4, O, P, F1, F2, F3, F4 }
+	public enum KeyCode { Space, Return, Escape, Alpha1, Alpha2, Alpha3, Alpha4, O, P, F1, F4 }
 }

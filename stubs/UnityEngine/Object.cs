@@ -179,8 +179,6 @@ namespace UnityEngine
 		/// <summary>Degrees, each from 0 to 360.</summary>
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -204,7 +202,6 @@ namespace UnityEngine
 
 		/// <summary>A direct child of that name.</summary>
 		public Transform Find(string n) => children.FirstOrDefault(c => !c.destroyed && c.name == n);
-		public int childCount => children.Count;
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 	}
 }

@@ -108,8 +108,6 @@ namespace UnityEngine
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) =>
 			Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) =>
-			Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
 
 		/// <summary>The nearest solid collider on the mask's layers; one the ray starts inside is ignored.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)

@@ -34,7 +34,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		Material own;
-		public Material material { get => own ??= new Material(); set => own = value; }
+		public Material material => own ??= new Material();
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -57,8 +57,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextureFormat { RGB24, ARGB32 }
-	public enum RenderTextureFormat { Default, RGB565 }
+	public enum TextureFormat { RGB24 }
+	public enum RenderTextureFormat { RGB565 }
 
 	public class RenderTexture : Texture
 	{
