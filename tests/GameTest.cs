@@ -50,4 +50,12 @@ public abstract class GameTest : IDisposable
 		car.rotation = Quaternion.Euler(0, yaw, 0);
 		Frames(frames);
 	}
+
+	/// <summary>Puts a car just before waypoint i, facing along the track.</summary>
+	protected static void At(Transform car, int i, int frames = 1)
+	{
+		float yaw = 90 - 36 * i;
+		var p = Obj(i == 0 ? "Start" : "Point" + i).transform.position - Quaternion.Euler(0, yaw, 0) * Vector3.forward;
+		Place(car, p.x, p.z, yaw, frames);
+	}
 }

@@ -115,12 +115,7 @@ public class JobTests : GameTest
 	/// <summary>The player stepped past waypoints 2, 4, 6 and 8, then through the finish line.</summary>
 	static void DriveLap()
 	{
-		foreach (var i in new[] { 2, 4, 6, 8 })
-		{
-			float yaw = 90 - 36 * i;
-			var point = Obj("Point" + i).transform.position - Quaternion.Euler(0, yaw, 0) * Vector3.forward * 2;
-			Place(Player, point.x, point.z, yaw);
-		}
+		foreach (var i in new[] { 2, 4, 6, 8 }) At(Player, i);
 		Place(Player, 0, -80);
 		Place(Player, 5, -80);
 	}

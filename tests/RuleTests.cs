@@ -17,15 +17,6 @@ public class RuleTests : GameTest
 	static Transform Base(string car) => Get<CarManager>(car).CurentBase;
 	static float Flat(Vector3 a, Vector3 b) => Vector3.Distance(new Vector3(a.x, 0, a.z), new Vector3(b.x, 0, b.z));
 
-	/// <summary>Puts a car just before waypoint i, facing along the track.</summary>
-	static void At(Transform car, int i, int frames = 1)
-	{
-		var p = Obj(i == 0 ? "Start" : "Point" + i).transform.position;
-		float yaw = 90 - 36 * i;
-		double r = yaw * Math.PI / 180;
-		Place(car, p.x - (float)Math.Sin(r), p.z - (float)Math.Cos(r), yaw, frames);
-	}
-
 	/// <summary>A lap from waypoint 1 round to the start, then over the finish line.</summary>
 	static void Lap(int framesEach)
 	{
