@@ -93,7 +93,7 @@ public static class Program
 	{
 		var target = Engine.FindAny(name);
 		if (!target) { Console.WriteLine("No object named " + name); return; }
-		Console.WriteLine($"{name} active={target.activeInHierarchy} position={target.transform.position}");
+		Console.WriteLine($"{name} active={target.activeInHierarchy} position={target.transform.position} rotation={target.transform.eulerAngles}");
 		foreach (var component in target.GetComponents(typeof(Component)).Where(c => !(c is Transform)))
 		{
 			var type = component.GetType();
@@ -120,7 +120,7 @@ public static class Program
 		if (value == Skip) return;
 		if (value is UnityEngine.Object o) Console.WriteLine($"{label} = {(o ? o.name : "null")}");
 		else if (value is null) Console.WriteLine($"{label} = null");
-		else if (value is IFormattable && (value.GetType().IsPrimitive || value.GetType().IsEnum)) Console.WriteLine($"{label} = {Convert.ToString(value, CultureInfo.InvariantCulture)}");
+		else if (value is bool || value is IFormattable && (value.GetType().IsPrimitive || value.GetType().IsEnum)) Console.WriteLine($"{label} = {Convert.ToString(value, CultureInfo.InvariantCulture)}");
 		else if (value is string || value is Vector2 || value is Vector3 || value is Color) Console.WriteLine($"{label} = {value}");
 		else if (value is System.Array a)
 		{
