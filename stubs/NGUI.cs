@@ -20,14 +20,12 @@ public class UISlider : MonoBehaviour
 
 /// <summary>
 /// A checkbox: Set changes its state, first unchecking the other checkboxes of its radio group
-/// when it is checked, and sends FunctionName with the new state to EventReceiver (its own object
-/// when none is set). A click checks it.
+/// when it is checked, and sends FunctionName with the new state to its own object. A click checks it.
 /// </summary>
 public class UICheckbox : MonoBehaviour
 {
 	public bool Checked;
 	public Transform RadioGroup;
-	public GameObject EventReceiver;
 	public string FunctionName = "OnActivate";
 
 	public void Set(bool state)
@@ -35,7 +33,7 @@ public class UICheckbox : MonoBehaviour
 		if (state == Checked) return;
 		if (state && RadioGroup) Uncheck(RadioGroup);
 		Checked = state;
-		(EventReceiver ? EventReceiver : gameObject).SendMessage(FunctionName, state, SendMessageOptions.DontRequireReceiver);
+		gameObject.SendMessage(FunctionName, state, SendMessageOptions.DontRequireReceiver);
 	}
 
 	void Uncheck(Transform parent)

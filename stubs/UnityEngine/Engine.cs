@@ -42,7 +42,6 @@ namespace UnityEngine
 		}
 
 		public static void SetFolders(string persistentDataPath, string dataPath) { Application.persistentDataPathField = persistentDataPath; Application.dataPathField = dataPath; }
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		/// <summary>Registers a level in build order; the builder makes its objects.</summary>
 		public static void AddLevel(string name, Action build) { levels.Add(name); builders[name] = build; }
@@ -59,25 +58,25 @@ namespace UnityEngine
 
 		public static void Frames(int count) { for (int i = 0; i < count && !QuitRequested; i++) Frame(); }
 
-		/// <summary>One frame of 0.02 s: fixed steps, Start, Update, coroutines, LateUpdate, destroys, a level load.</summary>
+		/// <summary>One frame of 0.02 s: Start, fixed steps, Update, coroutines, LateUpdate, destroys, a level load.</summary>
 		public static void Frame()
 		{
 			FrameCount++;
 			Time.Advance();
+			foreach (var mb in Running()) if (!mb.started && Runs(mb)) { mb.started = true; Call(mb, "Start"); }
 			fixedTime += Time.deltaTime;
 			while (fixedTime >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedTime -= Time.fixedDeltaTime;
 				float frameDelta = Time.deltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				foreach (var mb in Running()) if (mb.started) Call(mb, "FixedUpdate");
+				foreach (var mb in Running()) if (mb.started && Runs(mb)) Call(mb, "FixedUpdate");
 				Physics.Step();
 				Time.deltaTime = frameDelta;
 			}
-			foreach (var mb in Running()) if (!mb.started && Runs(mb)) { mb.started = true; Call(mb, "Start"); }
-			foreach (var mb in Running()) if (mb.started) Call(mb, "Update");
-			foreach (var routine in routines.ToList()) routine.Resume();
-			foreach (var mb in Running()) if (mb.started) Call(mb, "LateUpdate");
+			foreach (var mb in Running()) if (mb.started && Runs(mb)) Call(mb, "Update");
+			foreach (var routine in routines.ToList()) if (routines.Contains(routine)) routine.Resume();
+			foreach (var mb in Running()) if (mb.started && Runs(mb)) Call(mb, "LateUpdate");
 			Input.EndFrame();
 			foreach (var d in doomed.ToList()) if (d.time <= Time.time + 1e-5f) { doomed.Remove(d); DestroyNow(d.obj); }
 			if (pendingLevel != null) { var level = pendingLevel; pendingLevel = null; Load(level); }
@@ -131,6 +130,7 @@ namespace UnityEngine
 		internal static void Deactivate(GameObject g)
 		{
 			if (g.prefab) return;
+			routines.RemoveAll(r => r.owner.gameObject == g);
 			foreach (var mb in g.components.OfType<MonoBehaviour>().ToList()) if (mb.live) SetLive(mb, false);
 			foreach (Transform child in g.transform) Deactivate(child.gameObject);
 		}
@@ -221,7 +221,7 @@ namespace UnityEngine
 			}
 			else if (obj is Component c)
 			{
-				if (c is MonoBehaviour mb && mb.live) SetLive(mb, false);
+				if (c is MonoBehaviour mb) { routines.RemoveAll(r => r.owner == mb); if (mb.live) SetLive(mb, false); }
 				c.gameObject.components.Remove(c);
 				c.destroyed = true;
 			}
@@ -337,7 +337,7 @@ namespace UnityEngine
 
 	public sealed class Coroutine
 	{
-		readonly MonoBehaviour owner;
+		internal readonly MonoBehaviour owner;
 		readonly IEnumerator routine;
 		int waitFrame;
 		float waitTime = float.MinValue;
@@ -372,10 +372,10 @@ namespace UnityEngine
 		static double clock;
 		public static float time { get; private set; }
 		public static float deltaTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
 		internal static void Advance() { deltaTime = 0.02f * timeScale; clock += deltaTime; time = (float)clock; }
-		internal static void Reset() { clock = 0; time = 0; deltaTime = 0; fixedDeltaTime = 0.02f; timeScale = 1; }
+		internal static void Reset() { clock = 0; time = 0; deltaTime = 0; timeScale = 1; }
 	}
 
 	/// <summary>The host presses keys (KeyCode names) and buttons by name, sets axes and the mouse.</summary>
@@ -422,8 +422,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 1280;
-		public static int height { get; internal set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	public static class Cursor
@@ -452,7 +452,7 @@ namespace UnityEngine
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { VelocityChange }
 	public enum RuntimePlatform { OSXEditor, WindowsEditor, LinuxPlayer }
 	public enum KeyCode { Space, Return, Escape, Alpha1, Alpha2, Alpha3, Alpha4, O, P, F1, F4 }
 }

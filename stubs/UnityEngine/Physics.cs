@@ -12,13 +12,7 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public float mass = 1;
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (mode == ForceMode.VelocityChange) velocity += force;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-			else velocity += force / mass * Time.fixedDeltaTime;
-		}
+		public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 	}
 
 	public class Collider : Component
@@ -71,7 +65,6 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform => collider ? collider.transform : null;
 	}
 
 	public static class Physics

@@ -63,9 +63,8 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-		public readonly int width, height;
 		internal Color fill;
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { }
 	}
 
 	public class Texture2D : Texture
