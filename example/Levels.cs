@@ -163,8 +163,8 @@ public static class Levels
 		var garage = Obj("WinGarage", t).transform;
 		var body2 = GarageGroup(garage, "Bodies", "Body", GAType.SetCar, 3, (c, i) => { c.CarIndex = i; c.MaxSpeed = 60 + 20 * i; c.MaxTorque = 2000 + 500 * i; c.LowEnginePRM = 1000; c.HighEnginePRM = 4000; c.MaxBrakeTorque = 1000; c.SteerHelperStr = 0.2f; c.WheelStiffness = 0.2f; })[2];
 		body2.SetActive(false);
-		GarageGroup(garage, "Bases", "Base", GAType.SetBase, 2, (c, i) => { c.BaseIndex = i; c.MaxSpeed = 100 + 20 * i; c.MaxTorque = 3000 + 1000 * i; });
-		GarageGroup(garage, "WheelSets", "Wheels", GAType.SetWheels, 2, (c, i) => { c.WheelsIndex = i; c.MaxBrakeTorque = 4000 + 1000 * i; c.SteerHelperStr = 0.3f + 0.2f * i; c.WheelStiffness = 0.6f + 0.2f * i; });
+		GarageGroup(garage, "Bases", "Base", GAType.SetBase, 2, (c, i) => { c.BaseIndex = i; c.MaxSpeed = 100 + 30 * i; c.MaxTorque = 3000 + 1000 * i; });
+		GarageGroup(garage, "WheelSets", "Wheels", GAType.SetWheels, 2, (c, i) => { c.WheelsIndex = i; c.MaxBrakeTorque = 4000 + 1000 * i; c.SteerHelperStr = 0.3f + 0.2f * i; c.WheelStiffness = 0.6f + 0.1f * i; });
 		GarageGroup(garage, "NitroSets", "Nitro", GAType.SetNitro, 2, (c, i) => { c.NitroIndex = i; c.NitroBust = 2 + 2 * i; c.NitroCapacity = 10 + 5 * i; });
 		GarageGroup(garage, "Paints", "Paint", GAType.SetPaint, 2, (c, i) => c.PaintIndex = i);
 		var colours = new[] { new CarColor(), new CarColor { Color1 = Color.blue, Color2 = Color.yellow, Color3 = Color.green } };

@@ -204,10 +204,19 @@ public class JobTests : GameTest
 		var player = Get<CarManager>("Player");
 		Assert.Equal("PlayerBase1", player.CurentBase.name);
 		Assert.True(Active("PlayerModel1") && Active("PlayerWheelSet1B"));
-		var car = (CarController)player.CurentBase.GetComponent(typeof(CarController));
-		Assert.Equal(80 + 120, car.MaxSpeed);
-		Assert.Equal(2500 + 4000, car.MaxTorque);
-		Assert.Equal(0.2f + 0.8f, car.WheelStiffness, 0.001f);
+		// The seven driving values of Body1, Base1 and Wheels1, each unlike CarController's own.
+		float[] Driving(CarController c) => new[] { c.MaxSpeed, c.MaxTorque, c.LowEnginePRM, c.HighEnginePRM, c.MaxBrakeTorque, c.SteerHelperStr, c.WheelStiffness };
+		var chosen = new[] { 80 + 130, 2500 + 4000, 1000, 4000, 1000 + 5000, 0.2f + 0.5f, 0.2f + 0.7f };
+		var sent = Driving((CarController)player.CurentBase.GetComponent(typeof(CarController)));
+		var defaults = Driving(new CarController());
+		for (int i = 0; i < 7; i++)
+		{
+			Assert.NotEqual(defaults[i], chosen[i]);
+			Assert.Equal(chosen[i], sent[i], 3);
+		}
+		// With the fixed seed, the AI cars get random parts, not all the first ones.
+		var ais = new[] { 1, 2, 3 }.Select(i => Get<CarManager>("AI" + i).Car).ToArray();
+		Assert.Contains(ais, c => c.BaseIndex + c.CarIndex + c.WheelsIndex + c.NitroIndex + c.PaintIndex > 0);
 		for (int i = 1; i <= 3; i++)
 		{
 			var ai = Get<CarManager>("AI" + i);
@@ -338,8 +347,8 @@ public class JobTests : GameTest
 	{
 		ToMenu();
 		Run("send OpenGarage", "frames 3", "click Body1");
-		Assert.True(Get<UICheckbox>("Body1").Checked);
-		Assert.False(Get<UICheckbox>("Body0").Checked || Get<UIButtonGarage>("Body0").isActive);
+		Assert.True(Get<UIButtonGarage>("Body1").isActive);
+		Assert.False(Get<UIButtonGarage>("Body0").isActive);
 		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
 		Assert.Equal(80 + 100, Core.saveData.PlayerCar.MaxSpeed);
 		Run("frames 1");
@@ -348,14 +357,14 @@ public class JobTests : GameTest
 		Run("hover Base1");
 		Assert.True(Active("PopUpStats"));
 		Assert.Equal(2, Get<UIPopUp>("PopUpStats").YSize);
-		Assert.Equal(0.2f, Get<UISlider>("StatsBar1").sliderValue, 0.001f);
+		Assert.Equal(0.3f, Get<UISlider>("StatsBar1").sliderValue, 0.001f);
 		Run("leave Base1");
 		Assert.False(Active("PopUpStats"));
 
 		Program.Start(Folder);
 		ToMenu();
 		Run("send OpenGarage", "frames 3");
-		Assert.True(Get<UIButtonGarage>("Body1").isActive && Get<UICheckbox>("Body1").Checked);
+		Assert.True(Get<UIButtonGarage>("Body1").isActive);
 		Assert.False(Get<UIButtonGarage>("Body0").isActive);
 		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
 	}
