@@ -82,6 +82,7 @@ public static class Levels
 		var follow = Add<PlayerCamera>(camera);
 		follow.CollisionMask = 1 << WallLayer;
 		follow.Damping = 10;
+		follow.RotationDamping = 10;
 		Add<DirectionArrow>(Obj("DirectionArrow", null, -15, 3, -86));
 		Add<ScreenshotTakerPro>(Obj("Screenshots"));
 	}
@@ -183,7 +184,7 @@ public static class Levels
 			var button = Obj(name, parent, 0, 0, 0, active);
 			Add<UISprite>(Obj("Cup", button.transform));
 			var raceButton = Add<UIButtonRace>(button);
-			raceButton.CurRaceSettings = new AbstractRace { Laps = 2, bSingleRace = single, PopupIco = prize, Price1 = new GameObject[0], Price2 = new GameObject[0], Price3 = new GameObject[0] };
+			raceButton.CurRaceSettings = new AbstractRace { Laps = single ? 3 : 2, bSingleRace = single, PopupIco = prize, Price1 = new GameObject[0], Price2 = new GameObject[0], Price3 = new GameObject[0] };
 			raceButton.CurRaceSettings.AISettings = Array.ConvertAll(difficulty, max => new RaceDifficulty { SpeedMin = 18, SpeedMax = max });
 			return raceButton;
 		}

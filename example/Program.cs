@@ -10,12 +10,11 @@ using UnityEngine;
 public static class Program
 {
 	static readonly string[] Buttons = { "ToggleNitro", "ResetCamera" };
-	static readonly string[] Axes = { "Horizontal", "Vertical", "Mouse X", "Mouse Y" };
+	static readonly string[] Axes = { "Horizontal", "Vertical", "Mouse X", "Mouse Y", "Mouse ScrollWheel" };
 
 	public static void Main(string[] args)
 	{
 		var folder = Directory.GetCurrentDirectory();
-		Directory.CreateDirectory(Path.Combine(folder, "screenshots"));
 		Start(folder);
 		var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		for (string line; !Engine.QuitRequested && (line = input.ReadLine()) != null;) Run(line);

@@ -104,8 +104,8 @@ public class AI : MonoBehaviour {
 			}
 			NextPointScript = (PatchPoint)(NextPoint.GetComponent(typeof(PatchPoint)));
 			NextPosition = NextPoint.position;
-			NextPosition.x = NextPosition.x+Random.Range(0,NextPointScript.Radius);
-			NextPosition.z = NextPosition.z+Random.Range(0,NextPointScript.Radius);
+			NextPosition.x = NextPosition.x+Random.Range(-NextPointScript.Radius,NextPointScript.Radius);
+			NextPosition.z = NextPosition.z+Random.Range(-NextPointScript.Radius,NextPointScript.Radius);
 		}
 		
 

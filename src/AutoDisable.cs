@@ -14,7 +14,7 @@ public class AutoDisable : MonoBehaviour {
 	public virtual IEnumerator CountDown () {
 		yield return new WaitForSeconds (LifeTime);
 		if(bDestroy){
-			Destroy( gameObject, LifeTime);
+			Destroy( gameObject);
 		}else{
 			gameObject.SetActive(false);
 		}

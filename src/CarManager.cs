@@ -57,7 +57,7 @@ public class CarManager : MonoBehaviour {
 			Car.PaintIndex = Random.Range(0,9);
 			
 			if(AICarsColors.Length>0){
-				Car.PaintColor = AICarsColors[Random.Range(0,AICarsColors.Length-1)];
+				Car.PaintColor = AICarsColors[Random.Range(0,AICarsColors.Length)];
 			}
 		}
 		

@@ -88,8 +88,8 @@ public class PatchPoint : MonoBehaviour
 		if (CarManager.PlayerCar)
 		{
 			PlayerTransform = CarManager.PlayerCar;
-			// PlayerRigid must be set here, because FixedUpdate reads its velocity without a
-			// check.
+			// PlayerRigid is set here, or in SrartRace when the player car comes later;
+			// FixedUpdate reads its velocity once it is set.
 			PlayerRigid = (Rigidbody) PlayerTransform.GetComponent(typeof(Rigidbody));
 		}
 		yield return null;
@@ -113,7 +113,7 @@ public class PatchPoint : MonoBehaviour
 			raisedPos.y = raisedY;
 			transform.position = raisedPos;
 		}
-		if (UICore.UICoreScript) UICore.UICoreScript.SetLap(1, Laps);
+		if (UICore.UICoreScript) UICore.UICoreScript.SetLap(1, PatchPoint.StartPoint.Laps);
 		StartCoroutine(SrartRace());
 	}
 	
@@ -131,6 +131,7 @@ public class PatchPoint : MonoBehaviour
 		if (UICore.UICoreScript) UICore.UICoreScript.ShowStartNum(0);
 		for (int i = 0; i < UnityScript.Lang.Extensions.get_length((System.Array) Cars); i++) Cars[i].AIScript.ToggleRace(true);
 		if (!PlayerTransform && CarManager.PlayerCar) PlayerTransform = CarManager.PlayerCar;
+		if (PlayerTransform && !PlayerRigid) PlayerRigid = (Rigidbody) PlayerTransform.GetComponent(typeof(Rigidbody));
 		if (PlayerTransform) PlayerTransform.BroadcastMessage("ToggleRace", true, SendMessageOptions.DontRequireReceiver);
 		bSrartRace = true;
 	}
@@ -207,7 +208,7 @@ public class PatchPoint : MonoBehaviour
 		// StartPoint.
 		if (! bStart && UnityScript.Lang.Extensions.get_length((System.Array) Way) < 1) return;
 		// PlayerCamera reads PlayerSpeed every frame to widen the field of view.
-		PlayerSpeed = PlayerRigid.velocity.magnitude;
+		if (PlayerRigid) PlayerSpeed = PlayerRigid.velocity.magnitude;
 		if (bSrartRace)
 		{
 			CarsUpdate();
@@ -453,19 +454,19 @@ public class PatchPoint : MonoBehaviour
 			{
 				PlayerLap++;
 				PlayerHalfLap = false;
-				if (UICore.UICoreScript){
+				{
 					// The first completed lap (PlayerLap becoming 2) always sets BestLapTime.
 					// Later laps replace it only when faster.
 					if (PlayerLap == 2 || CurLapTime < BestLapTime && PlayerLap > 2) BestLapTime = CurLapTime;
 					CurLapTime = 0;
-					UICore.UICoreScript.SetLap(PlayerLap, Laps);
-					UICore.UICoreScript.SetLapTime(BestLapTime);
+					if (UICore.UICoreScript) UICore.UICoreScript.SetLap(PlayerLap, Laps);
+					if (UICore.UICoreScript) UICore.UICoreScript.SetLapTime(BestLapTime);
 					// Example with Laps 2: the first crossing gives lap 1, the next gives lap 2
 					// and shows the final-lap sign, and the third makes lap 3, which is over 2 and
 					// finishes the race.
 					if (PlayerLap > Laps) StartCoroutine(FinishRace());
-					else if (PlayerLap == Laps) UICore.UICoreScript.ShowLapNum(0);
-					else UICore.UICoreScript.ShowLapNum(PlayerLap);
+					else if (PlayerLap == Laps && UICore.UICoreScript) UICore.UICoreScript.ShowLapNum(0);
+					else if (UICore.UICoreScript) UICore.UICoreScript.ShowLapNum(PlayerLap);
 				}
 			}
 		}
@@ -490,7 +491,7 @@ public class PatchPoint : MonoBehaviour
 	/// </summary>
 	public virtual System.Collections.IEnumerator FinishRace()
 	{
-		PlayerTransform.BroadcastMessage("ToggleRace", true, SendMessageOptions.DontRequireReceiver);
+		PlayerTransform.BroadcastMessage("ToggleRace", false, SendMessageOptions.DontRequireReceiver);
 		bSrartRace = false;
 		if (UICore.UICoreScript)
 		{

@@ -1,8 +1,8 @@
 /*
  * Chase camera that follows a pivot on the player's car and eases toward that pivot plus mouse-set
- * angle and distance offsets. FixedUpdate keeps searching for the player car until one is found,
- * then runs follow, rotation and distance control in that order. LateUpdate afterwards pulls the
- * camera in front of any blocking geometry. Field of view follows the player's speed, read from
+ * angle and distance offsets. FixedUpdate keeps searching for the player car and its pivot until
+ * both are found, then runs follow, rotation and distance control in that order. LateUpdate
+ * afterwards pulls the camera in front of any blocking geometry. Field of view follows the player's speed, read from
  * PatchPoint.StartPoint.
  */
 using UnityEngine;
@@ -51,7 +51,7 @@ public class PlayerCamera : MonoBehaviour
 			PlayerCar = CarManager.PlayerCar;
 			// The anchor is the car's child named CameraPivot. Until it is found, Update,
 			// FixedUpdate and LateUpdate leave the camera alone.
-			Anchor = ((Transform) PlayerCar.Find("CameraPivot")).transform;
+			Anchor = (Transform) PlayerCar.Find("CameraPivot");
 		}
 	}
 	
@@ -76,7 +76,7 @@ public class PlayerCamera : MonoBehaviour
 	
 	public virtual void FixedUpdate()
 	{
-		if (! PlayerCar) SetPlayerCar();
+		if (! PlayerCar || ! Anchor) SetPlayerCar();
 		else
 		{
 			if (Time.timeScale == 0 || bGUI || ! Anchor) return;
@@ -97,12 +97,12 @@ public class PlayerCamera : MonoBehaviour
 			// X holds the pitch offset and is limited by yMinLimit and yMaxLimit. Y holds the yaw
 			// offset and has no limit.
 			X = Mathf.Clamp(X, yMinLimit, yMaxLimit);
-			Distance -= UnityEngine.Input.GetAxis("Mouse Y") * Time.fixedDeltaTime * ScrollSpeed;
+			Distance -= UnityEngine.Input.GetAxis("Mouse ScrollWheel") * Time.fixedDeltaTime * ScrollSpeed;
 			Distance = Mathf.Clamp(Distance, DistanceMin, DistanceMax);
 		}
 		// After moving to the anchor, the camera steps back by Distance along its own view axis.
 		transform.Translate(0, 0, -Distance);
-		transform.LookAt(transform);
+		transform.LookAt(Anchor);
 		Vector3 angles = transform.eulerAngles;
 		angles.z = 0;
 		transform.eulerAngles = angles;
@@ -114,11 +114,11 @@ public class PlayerCamera : MonoBehaviour
 		// turns with the car.
 		float wantedAngleX = Anchor.eulerAngles.x + X;
 		float wantedAngleY = Anchor.eulerAngles.y + Y;
-		float angleX = Mathf.LerpAngle(transform.eulerAngles.x, wantedAngleX, Time.fixedDeltaTime * Damping);
+		float angleX = Mathf.LerpAngle(transform.eulerAngles.x, wantedAngleX, Time.fixedDeltaTime * RotationDamping);
 		Vector3 anglesX = transform.eulerAngles;
 		anglesX.x = angleX;
 		transform.eulerAngles = anglesX;
-		float angleY = Mathf.LerpAngle(transform.eulerAngles.y, wantedAngleY, Time.fixedDeltaTime * Damping);
+		float angleY = Mathf.LerpAngle(transform.eulerAngles.y, wantedAngleY, Time.fixedDeltaTime * RotationDamping);
 		Vector3 anglesY = transform.eulerAngles;
 		anglesY.y = angleY;
 		transform.eulerAngles = anglesY;

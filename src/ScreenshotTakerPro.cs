@@ -34,6 +34,7 @@ public class ScreenshotTakerPro : MonoBehaviour {
 			cameras = cameraList.ToArray();
 			for (var camIndex = 0; camIndex < cameras.Length; ++camIndex) {
 				var cam = cameras[camIndex];
+				var camTarget = cam.targetTexture;
 				RenderTexture tempRT = null;
 				if(sizeMore){
 					tempRT = new RenderTexture(x, y, 24, RenderTextureFormat.RGB565);
@@ -49,7 +50,7 @@ public class ScreenshotTakerPro : MonoBehaviour {
 				screenShot.ReadPixels(new Rect(0, 0, x, y), 0, 0, false); 
 				if(sizeMore)
 					RenderTexture.active = null;
-				cam.targetTexture = null;
+				cam.targetTexture = camTarget;
 				if(sizeMore)
 					Destroy (tempRT);
 	
@@ -59,10 +60,14 @@ public class ScreenshotTakerPro : MonoBehaviour {
 				// player, they go into a screenshots folder next to the data folder. The time
 				// stamp only has whole seconds, so the shot number keeps files from the same press
 				// apart.
-				if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+				// Either folder is made when it is missing.
+				if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor){
+					Directory.CreateDirectory(Application.dataPath + "/screenshots");
 					File.WriteAllBytes(Application.dataPath + "/screenshots/screen" + DateTime.Now.ToString("dd-MM-yyyy_HH-mm-ss") + " " + shotNum + ".png", bytes);
-				else
+				}else{
+					Directory.CreateDirectory(Application.dataPath + "/../screenshots");
 					File.WriteAllBytes(Application.dataPath + "/../screenshots/screen" + DateTime.Now.ToString("dd-MM-yyyy_HH-mm-ss") + " " + shotNum + ".png", bytes);
+				}
 				shotNum++;
 				DestroyImmediate (screenShot);
 			}

@@ -51,7 +51,7 @@ public class UIButtonRace : MonoBehaviour {
 		if (UICore.UICoreScript){
 			for (int i = 0; i < UICore.UICoreScript.saveData.RaceSlots.Length; i++){
 				if (UICore.UICoreScript.saveData.RaceSlots[i].TransformName == transform.name)
-					if (UICore.UICoreScript.saveData.RaceSlots[i].CurentPlace > CurentPlace)
+					if (UICore.UICoreScript.saveData.RaceSlots[i].CurentPlace < CurentPlace)
 						CurentPlace = UICore.UICoreScript.saveData.RaceSlots[i].CurentPlace;
 			}
 			UICore.UICoreScript.UpdateRaceSlot(CurentPlace, transform.name);

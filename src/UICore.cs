@@ -958,15 +958,18 @@ public class UICore : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets both timers, stops music and, if the track has a start point, passes the lap count
-    /// and starts its countdown. One frame later the loading panel is hidden and InRace enables
-    /// pausing; after another 0.1 seconds the HUD appears and race music starts.
+    /// Resets both timers, stops music, waits a frame for the track to load and, if it has a start
+    /// point, passes the lap count and starts its countdown. One frame later the loading panel is
+    /// hidden and InRace enables pausing; after another 0.1 seconds the HUD appears and race music
+    /// starts.
     /// </summary>
     public virtual IEnumerator setRaceSettings()
     {
         SetLapTime(0);
         SetRaceTime(0);
         MuteMusic();
+
+        yield return null;
 
         if (PatchPoint.StartPoint)
         {
@@ -988,8 +991,8 @@ public class UICore : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears timers and screens, waits one frame, then reloads the active scene and shows the HUD
-    /// again.
+    /// Clears timers and screens, waits one frame, then reloads the active scene, shows the HUD
+    /// again and, once the track is loaded, passes it the race's lap count.
     /// </summary>
     public virtual IEnumerator RestartLevel()
     {
@@ -1002,6 +1005,11 @@ public class UICore : MonoBehaviour
 
         if (RaceUI)
             RaceUI.SetActive(true);
+
+        yield return null;
+
+        if (PatchPoint.StartPoint)
+            PatchPoint.StartPoint.Laps = CurRaceSettings.Laps;
     }
 
     /// <summary>
@@ -1165,8 +1173,8 @@ public class UICore : MonoBehaviour
 
     /// <summary>
     /// Reads progress.xml when it exists and deserializes it into SaveData, or builds a new
-    /// SaveData whose player car takes its values from DefaultPlayerCar. An existing file with no
-    /// content returns null.
+    /// SaveData whose player car takes its values from DefaultPlayerCar, as it also does for an
+    /// existing file with no content.
     /// </summary>
     public virtual SaveData Load()
     {
@@ -1178,7 +1186,8 @@ public class UICore : MonoBehaviour
         {
             System.IO.StreamReader reader = System.IO.File.OpenText(FilePath);
             string fileContents = null;
-            _LoadData = null;
+            _LoadData = new SaveData();
+            _LoadData.PlayerCar.SetValues(DefaultPlayerCar);
 
             fileContents = reader.ReadToEnd();
             reader.Close();

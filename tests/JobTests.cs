@@ -35,6 +35,14 @@ public class JobTests : GameTest
 		Assert.Equal(3, Core.saveData.RaceSlots.Single(s => s.TransformName == "Championship1").CurentPlace);
 		Assert.True(Core.saveData.GarageSlots.Single(s => s.TransformName == "Body1").isActive);
 		Assert.Equal(1, Core.saveData.PlayerCar.CarIndex);
+
+		// An empty file, as a save cut short leaves it, starts a new game.
+		File.WriteAllText(Path.Combine(Folder, "progress.xml"), "");
+		Program.Start(Folder);
+		ToMenu();
+		Run("send OpenGarage", "frames 3");
+		Assert.Equal(0, Core.saveData.PlayerCar.CarIndex);
+		Assert.Contains("<CarIndex>0</CarIndex>", Progress);
 	}
 
 	[Fact]
@@ -148,7 +156,9 @@ public class JobTests : GameTest
 		DriveLap();
 		Assert.True(Active("FinishBar"));
 		Assert.False(Track.bSrartRace);
-		Run("frames 101");
+		Run("axis Vertical 1", "frames 50");
+		Assert.Equal(0, Track.PlayerSpeed);
+		Run("frames 51");
 		Assert.True(Active("WinStats"));
 		Assert.False(Active("RaceUI"));
 	}
@@ -276,6 +286,13 @@ public class JobTests : GameTest
 		var pivot = Player.Find("CameraPivot");
 		Assert.Equal(6.5f, Vector3.Distance(camera.position, pivot.position), 1f);
 		Assert.True(Player.InverseTransformPoint(camera.position).z < -4);
+		// With the free camera, the mouse's Y turns it and the scroll wheel zooms.
+		var follow = Get<PlayerCamera>("Main Camera");
+		Run("send ToggleFreeCamera true", "axis Mouse Y 1", "frames 10");
+		Assert.Equal(6.5f, follow.Distance);
+		Run("axis Mouse Y 0", "axis Mouse ScrollWheel 1", "frames 10");
+		Assert.Equal(4.5f, follow.Distance, 3);
+		Run("axis Mouse ScrollWheel 0", "send ToggleFreeCamera false", "key ResetCamera");
 		Run("axis Vertical 1", "frames 400");
 		Assert.True(PlayerCamera.MainCameraScript.fieldOfView > 100);
 
@@ -299,7 +316,8 @@ public class JobTests : GameTest
 	[Fact]
 	public void J14_Pause()
 	{
-		ToRace();
+		ToRace("SingleRace1");
+		Assert.Equal("1/3", Label("LapLabel"));
 		Run("key Escape", "frames 1");
 		Assert.True(Active("WinPause"));
 		Assert.Equal(0, Time.timeScale);
@@ -318,6 +336,7 @@ public class JobTests : GameTest
 		Assert.False(Track.bSrartRace);
 		Run("frames 205");
 		Assert.True(Track.bSrartRace);
+		Assert.Equal("1/3", Label("LapLabel"));
 		Run("send OpenMainMenu", "frames 2");
 		Assert.NotNull(Obj("MainMenu"));
 		Assert.True(Active("WinMainMenu"));
@@ -372,11 +391,15 @@ public class JobTests : GameTest
 	[Fact]
 	public void J18_Screenshots()
 	{
-		var shots = Directory.CreateDirectory(Path.Combine(Folder, "screenshots"));
+		var shots = new DirectoryInfo(Path.Combine(Folder, "screenshots"));
 		ToRace();
+		// A camera that renders into its own texture keeps it.
+		var own = new RenderTexture(64, 64, 24, RenderTextureFormat.RGB565);
+		Get<Camera>("GUICamera").targetTexture = own;
 		foreach (var (key, width, height) in new[] { ("P", 1280, 720), ("O", 5000, 2200) })
 		{
 			Run("key " + key);
+			Assert.Same(own, Get<Camera>("GUICamera").targetTexture);
 			var files = shots.GetFiles("*.png");
 			Assert.Equal(2, files.Length);
 			foreach (var file in files)
@@ -403,7 +426,7 @@ public class JobTests : GameTest
 		Run("frames 100");
 		Place(Player, 0, 0);
 		Assert.True(Active("OutOfTrackBar"));
-		Run("frames 190");
+		Run("frames 90");
 		Assert.NotNull(Obj("OutOfTrackBar"));
 		Run("frames 20");
 		Assert.Null(Obj("OutOfTrackBar"));

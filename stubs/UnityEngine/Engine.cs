@@ -58,9 +58,11 @@ namespace UnityEngine
 
 		public static void Frames(int count) { for (int i = 0; i < count && !QuitRequested; i++) Frame(); }
 
-		/// <summary>One frame of 0.02 s: Start, fixed steps, Update, coroutines, LateUpdate, destroys, a level load.</summary>
+		/// <summary>One frame of 0.02 s: a load asked for between frames, Start, fixed steps, Update, coroutines, LateUpdate, destroys, a level load.</summary>
 		public static void Frame()
 		{
+			// A load asked for between frames, as at the end of the last one, comes first.
+			LoadPending();
 			FrameCount++;
 			Time.Advance();
 			foreach (var mb in Running()) if (!mb.started && Runs(mb)) { mb.started = true; Call(mb, "Start"); }
@@ -79,6 +81,11 @@ namespace UnityEngine
 			foreach (var mb in Running()) if (mb.started && Runs(mb)) Call(mb, "LateUpdate");
 			Input.EndFrame();
 			foreach (var d in doomed.ToList()) if (d.time <= Time.time + 1e-5f) { doomed.Remove(d); DestroyNow(d.obj); }
+			LoadPending();
+		}
+
+		static void LoadPending()
+		{
 			if (pendingLevel != null) { var level = pendingLevel; pendingLevel = null; Load(level); }
 		}
 
