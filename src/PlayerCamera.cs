@@ -2,8 +2,8 @@
  * Chase camera that follows a pivot on the player's car and eases toward that pivot plus mouse-set
  * angle and distance offsets. FixedUpdate keeps searching for the player car and its pivot until
  * both are found, then runs follow, rotation and distance control in that order. LateUpdate
- * afterwards pulls the camera in front of any blocking geometry. Field of view follows the player's speed, read from
- * PatchPoint.StartPoint.
+ * afterwards pulls the camera in front of any blocking geometry. Field of view follows the
+ * player's speed, read from PatchPoint.StartPoint.
  */
 using UnityEngine;
 

@@ -59,8 +59,7 @@ public class ScreenshotTakerPro : MonoBehaviour {
 				// In the editor, files go into a screenshots folder inside Assets. In a built
 				// player, they go into a screenshots folder next to the data folder. The time
 				// stamp only has whole seconds, so the shot number keeps files from the same press
-				// apart.
-				// Either folder is made when it is missing.
+				// apart. Either folder is made when it is missing.
 				if(Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor){
 					Directory.CreateDirectory(Application.dataPath + "/screenshots");
 					File.WriteAllBytes(Application.dataPath + "/screenshots/screen" + DateTime.Now.ToString("dd-MM-yyyy_HH-mm-ss") + " " + shotNum + ".png", bytes);

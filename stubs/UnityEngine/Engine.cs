@@ -58,10 +58,10 @@ namespace UnityEngine
 
 		public static void Frames(int count) { for (int i = 0; i < count && !QuitRequested; i++) Frame(); }
 
-		/// <summary>One frame of 0.02 s: a load asked for between frames, Start, fixed steps, Update, coroutines, LateUpdate, destroys, a level load.</summary>
+		/// <summary>One frame of 0.02 s: Start, fixed steps, Update, coroutines, LateUpdate, destroys, a level load.</summary>
 		public static void Frame()
 		{
-			// A load asked for between frames, as at the end of the last one, comes first.
+			// The host's commands between frames belong to the last frame, so a load they ask for comes first.
 			LoadPending();
 			FrameCount++;
 			Time.Advance();
