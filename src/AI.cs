@@ -19,7 +19,7 @@ public class AI : MonoBehaviour {
 	
 	[HideInInspector]public Transform			NextPoint;					/*next target point*/
 	[HideInInspector]public float				NextPointDist;				/*next point distance*/
-	[HideInInspector]public PatchPoint			NextPointScript;			/*нnd point script reference*/
+	[HideInInspector]public PatchPoint			NextPointScript;			/*next point script reference*/
 	[HideInInspector]public bool				WaitPlayer;					/*wait player car*/
 	[HideInInspector]public float				CurSpeedMax;				/*speed limiter*/
 	[HideInInspector]public float				Speed;						/*current AI car speed*/

@@ -4,7 +4,7 @@
  * recursively, and in Start each point adds itself to the start point's Way list. After a counted
  * start, the start point's FixedUpdate finds, for each AI car and for the player, the nearest
  * waypoint inside a small index window. From those indices it derives half-lap, wrong-way and race
- * place. The finish and reset triggers call FilishLine and ResetCar on StartPoint, which count
+ * place. The finish and reset triggers call FinishLine and ResetCar on StartPoint, which count
  * laps, keep the best lap time and end the race.
  */
 using UnityEngine;
@@ -55,7 +55,7 @@ public class PatchPoint : MonoBehaviour
 	public float BestLapTime;
 	[System.NonSerialized]
 	public static PatchPoint StartPoint;
-	public bool bSrartRace;
+	public bool bStartRace;
 	/// <summary>
 	/// Growable lists. Each addition is copied into the Way or Cars array, so those arrays always
 	/// hold every entry added so far.
@@ -88,7 +88,7 @@ public class PatchPoint : MonoBehaviour
 		if (CarManager.PlayerCar)
 		{
 			PlayerTransform = CarManager.PlayerCar;
-			// PlayerRigid is set here, or in SrartRace when the player car comes later;
+			// PlayerRigid is set here, or in StartRace when the player car comes later;
 			// FixedUpdate reads its velocity once it is set.
 			PlayerRigid = (Rigidbody) PlayerTransform.GetComponent(typeof(Rigidbody));
 		}
@@ -114,13 +114,13 @@ public class PatchPoint : MonoBehaviour
 			transform.position = raisedPos;
 		}
 		if (UICore.UICoreScript) UICore.UICoreScript.SetLap(1, PatchPoint.StartPoint.Laps);
-		StartCoroutine(SrartRace());
+		StartCoroutine(StartRace());
 	}
 	
-	public virtual System.Collections.IEnumerator SrartRace()
+	public virtual System.Collections.IEnumerator StartRace()
 	{
 		// Counts down 3, 2, 1, 0 one second apart after StartRaceDelay, then releases the AI cars
-		// and the player. bSrartRace gates all tracking and timers in FixedUpdate.
+		// and the player. bStartRace gates all tracking and timers in FixedUpdate.
 		yield return new WaitForSeconds(StartRaceDelay);
 		if (UICore.UICoreScript) UICore.UICoreScript.ShowStartNum(3);
 		yield return new WaitForSeconds(1);
@@ -133,7 +133,7 @@ public class PatchPoint : MonoBehaviour
 		if (!PlayerTransform && CarManager.PlayerCar) PlayerTransform = CarManager.PlayerCar;
 		if (PlayerTransform && !PlayerRigid) PlayerRigid = (Rigidbody) PlayerTransform.GetComponent(typeof(Rigidbody));
 		if (PlayerTransform) PlayerTransform.BroadcastMessage("ToggleRace", true, SendMessageOptions.DontRequireReceiver);
-		bSrartRace = true;
+		bStartRace = true;
 	}
 	
 	/// <summary>
@@ -209,7 +209,7 @@ public class PatchPoint : MonoBehaviour
 		if (! bStart && UnityScript.Lang.Extensions.get_length((System.Array) Way) < 1) return;
 		// PlayerCamera reads PlayerSpeed every frame to widen the field of view.
 		if (PlayerRigid) PlayerSpeed = PlayerRigid.velocity.magnitude;
-		if (bSrartRace)
+		if (bStartRace)
 		{
 			CarsUpdate();
 			PlayerUpdate();
@@ -311,7 +311,7 @@ public class PatchPoint : MonoBehaviour
 			cars[carIndex].pointDist = minDistance;
 			if (DEBUG) Debug.DrawLine(cars[carIndex].transform.position, newPoint.transform.position);
 			// HalfLap is set once the index passes half the lap, for example index 11 or more with
-			// PatchLength 20. Only FilishLine clears it.
+			// PatchLength 20. Only FinishLine clears it.
 			if (cars[carIndex].pointIndex > PatchLength * 0.5f) cars[carIndex].HalfLap = true;
 		}
 	}
@@ -385,12 +385,12 @@ public class PatchPoint : MonoBehaviour
 		// from it since the last step.
 		if (PlayerCurentPoint == oldPoint && oldDist + 0.1f < minDistance) PlayerWrongWay = true;
 		else PlayerWrongWay = false;
-		// Place is 1 plus the number of AI cars that SetPlayerPlace counts as ahead. Cars ahead
+		// Place is 1 plus the number of AI cars that IsAheadOfPlayer counts as ahead. Cars ahead
 		// get WaitPlayer set, and all other cars get it cleared.
 		PlayerPlace = 1;
 		int carIndex = 0;
 		AbstractCar[] cars = this.Cars;
-		for (int carCount = cars.Length; carIndex < carCount; carIndex++) if (SetPlayerPlace(cars[carIndex]))
+		for (int carCount = cars.Length; carIndex < carCount; carIndex++) if (IsAheadOfPlayer(cars[carIndex]))
 		{
 			PlayerPlace++;
 			cars[carIndex].AIScript.WaitPlayer = true;
@@ -406,7 +406,7 @@ public class PatchPoint : MonoBehaviour
 	/// same waypoint with a smaller distance counts as ahead; otherwise the waypoint indices decide,
 	/// and the half-lap flags correct for one side having wrapped past the start.
 	/// </summary>
-	public virtual bool SetPlayerPlace(AbstractCar Car)
+	public virtual bool IsAheadOfPlayer(AbstractCar Car)
 	{
 		if (Car.Lap > PlayerLap) return true;
 		else if (Car.Lap == PlayerLap && Car.pointIndex == PlayerPointIndex && Car.pointDist < PlayerDistance) return true;
@@ -446,7 +446,7 @@ public class PatchPoint : MonoBehaviour
 	/// the half-lap point, or when the lap is still 0. For the player, the crossing must also not
 	/// be made the wrong way.
 	/// </summary>
-	public virtual void FilishLine(Transform other)
+	public virtual void FinishLine(Transform other)
 	{
 		if (other == PlayerTransform)
 		{
@@ -485,14 +485,14 @@ public class PatchPoint : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Ends the race for the player and stops the timers by clearing bSrartRace. With a UI, it
+	/// Ends the race for the player and stops the timers by clearing bStartRace. With a UI, it
 	/// shows the finish, waits 2 seconds and opens the stats, and AI cars keep racing until that
 	/// wait ends.
 	/// </summary>
 	public virtual System.Collections.IEnumerator FinishRace()
 	{
 		PlayerTransform.BroadcastMessage("ToggleRace", false, SendMessageOptions.DontRequireReceiver);
-		bSrartRace = false;
+		bStartRace = false;
 		if (UICore.UICoreScript)
 		{
 			UICore.UICoreScript.ShowFinish();

@@ -80,7 +80,7 @@ public class PlayerCamera : MonoBehaviour
 		else
 		{
 			if (Time.timeScale == 0 || bGUI || ! Anchor) return;
-			SmoothFolow();
+			SmoothFollow();
 			SmoothRotation();
 			CameraTransformControls();
 		}
@@ -124,7 +124,7 @@ public class PlayerCamera : MonoBehaviour
 		transform.eulerAngles = anglesY;
 	}
 	
-	public virtual void SmoothFolow()
+	public virtual void SmoothFollow()
 	{
 		float relativNear = Vector3.Distance(transform.position, Anchor.position);
 		// The lerp factor grows with the gap. Example: 10 units away with a fixed step of 0.02 and
@@ -135,10 +135,10 @@ public class PlayerCamera : MonoBehaviour
 	public virtual void LateUpdate()
 	{
 		if (Time.timeScale == 0 || ! Anchor) return;
-		RaycastHit Cin = default(RaycastHit);
+		RaycastHit hit = default(RaycastHit);
 		// Casts backward from the anchor for up to Distance. On a hit against CollisionMask, the
 		// camera is placed at the hit point so it is never behind a wall.
-		if (Physics.Raycast(Anchor.position, - transform.forward, out Cin, Distance, CollisionMask)) transform.position = Cin.point;
+		if (Physics.Raycast(Anchor.position, - transform.forward, out hit, Distance, CollisionMask)) transform.position = hit.point;
 	}
 	
 }

@@ -1,6 +1,6 @@
 /*
  * Turns its object into an invisible trigger and passes each entering rigidbody to the start
- * waypoint's FilishLine, which decides whether a lap counts.
+ * waypoint's FinishLine, which decides whether a lap counts.
  */
 using UnityEngine;
 
@@ -17,7 +17,7 @@ public class TriggerFinish : MonoBehaviour
 	
 	public virtual void OnTriggerEnter(Collider other)
 	{
-		PatchPoint.StartPoint.FilishLine(other.attachedRigidbody.transform);
+		PatchPoint.StartPoint.FinishLine(other.attachedRigidbody.transform);
 	}
 	
 }

@@ -974,7 +974,7 @@ public class UICore : MonoBehaviour
         if (PatchPoint.StartPoint)
         {
             PatchPoint.StartPoint.Laps = CurRaceSettings.Laps;
-            StartCoroutine(PatchPoint.StartPoint.SrartRace());
+            StartCoroutine(PatchPoint.StartPoint.StartRace());
         }
 
         yield return null;

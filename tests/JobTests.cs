@@ -114,10 +114,10 @@ public class JobTests : GameTest
 		Assert.True(Active("StartNum2"));
 		Run("frames 50");
 		Assert.True(Active("StartNum1"));
-		Assert.False(Track.bSrartRace);
+		Assert.False(Track.bStartRace);
 		Run("frames 50");
 		Assert.True(Active("StartNumGo"));
-		Assert.True(Track.bSrartRace);
+		Assert.True(Track.bStartRace);
 	}
 
 	/// <summary>The player stepped past waypoints 2, 4, 6 and 8, then through the finish line.</summary>
@@ -155,7 +155,7 @@ public class JobTests : GameTest
 
 		DriveLap();
 		Assert.True(Active("FinishBar"));
-		Assert.False(Track.bSrartRace);
+		Assert.False(Track.bStartRace);
 		Run("axis Vertical 1", "frames 50");
 		Assert.Equal(0, Track.PlayerSpeed);
 		Run("frames 51");
@@ -333,9 +333,9 @@ public class JobTests : GameTest
 		var track = Track;
 		Run("send RestartLevel", "frames 3");
 		Assert.False(track);
-		Assert.False(Track.bSrartRace);
+		Assert.False(Track.bStartRace);
 		Run("frames 205");
-		Assert.True(Track.bSrartRace);
+		Assert.True(Track.bStartRace);
 		Assert.Equal("1/3", Label("LapLabel"));
 		Run("send OpenMainMenu", "frames 2");
 		Assert.NotNull(Obj("MainMenu"));

@@ -87,21 +87,21 @@ public class RuleTests : GameTest
 		Lap(3);
 		Assert.Equal(3, Track.PlayerLap);
 		Assert.Equal(best, Track.BestLapTime);
-		Assert.True(Track.bSrartRace);
+		Assert.True(Track.bStartRace);
 		// A faster lap replaces it, and a lap over Laps ends the race.
 		Lap(1);
 		Assert.Equal(0.22f, Track.BestLapTime, 3);
-		Assert.False(Track.bSrartRace);
+		Assert.False(Track.bStartRace);
 	}
 
-	/// <summary>Whether SetPlayerPlace counts a car ahead of a player 10 units from its waypoint.</summary>
+	/// <summary>Whether IsAheadOfPlayer counts a car ahead of a player 10 units from its waypoint.</summary>
 	static bool Ahead(int carLap, int carIndex, bool carHalf, float carDistance, int playerLap, int playerIndex, bool playerHalf)
 	{
 		Track.PlayerLap = playerLap;
 		Track.PlayerPointIndex = playerIndex;
 		Track.PlayerHalfLap = playerHalf;
 		Track.PlayerDistance = 10;
-		return Track.SetPlayerPlace(new AbstractCar { Lap = carLap, pointIndex = carIndex, HalfLap = carHalf, pointDist = carDistance });
+		return Track.IsAheadOfPlayer(new AbstractCar { Lap = carLap, pointIndex = carIndex, HalfLap = carHalf, pointDist = carDistance });
 	}
 
 	[Fact]
