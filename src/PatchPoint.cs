@@ -67,7 +67,7 @@ public class PatchPoint : MonoBehaviour
 	{
 		Gizmos.DrawIcon(transform.position, "PathPoint.png", true);
 		Gizmos.DrawSphere(transform.position, Radius);
-		for (int i = 0; i < UnityScript.Lang.Extensions.get_length((System.Array) Next); i++) Debug.DrawLine(transform.position, Next[i].position, Color.yellow);
+		for (int i = 0; i < UnityScript.Lang.Extensions.get_length(Next); i++) Debug.DrawLine(transform.position, Next[i].position, Color.yellow);
 	}
 	
 	public virtual void Awake()
@@ -99,7 +99,7 @@ public class PatchPoint : MonoBehaviour
 		PatchPoint.StartPoint.Way = (Transform[]) PatchPoint.StartPoint.tmpWay.ToBuiltin(typeof(Transform));
 		// Faces the point toward its first successor. ResetCar later copies this rotation onto the
 		// player.
-		if (UnityScript.Lang.Extensions.get_length((System.Array) Next)>0) transform.LookAt(Next[0]);
+		if (UnityScript.Lang.Extensions.get_length(Next)>0) transform.LookAt(Next[0]);
 		RaycastHit hit = default(RaycastHit);
 		// Drops the point onto the ground below it, then lifts it by 0.5. A player reset to this
 		// point therefore lands just above the surface.
@@ -129,7 +129,7 @@ public class PatchPoint : MonoBehaviour
 		if (UICore.UICoreScript) UICore.UICoreScript.ShowStartNum(1);
 		yield return new WaitForSeconds(1);
 		if (UICore.UICoreScript) UICore.UICoreScript.ShowStartNum(0);
-		for (int i = 0; i < UnityScript.Lang.Extensions.get_length((System.Array) Cars); i++) Cars[i].AIScript.ToggleRace(true);
+		for (int i = 0; i < UnityScript.Lang.Extensions.get_length(Cars); i++) Cars[i].AIScript.ToggleRace(true);
 		if (!PlayerTransform && CarManager.PlayerCar) PlayerTransform = CarManager.PlayerCar;
 		if (PlayerTransform && !PlayerRigid) PlayerRigid = (Rigidbody) PlayerTransform.GetComponent(typeof(Rigidbody));
 		if (PlayerTransform) PlayerTransform.BroadcastMessage("ToggleRace", true, SendMessageOptions.DontRequireReceiver);
@@ -145,14 +145,14 @@ public class PatchPoint : MonoBehaviour
 	public virtual void InitPatchPoint(int newIndex)
 	{
 		Index = newIndex;
-		if (UnityScript.Lang.Extensions.get_length((System.Array) Next) > 0)
+		if (UnityScript.Lang.Extensions.get_length(Next) > 0)
 		{
 			PatchPoint nextPoint;
 			int nextIndex = 0;
 			Transform[] next = Next;
 			for (int nextCount = next.Length; nextIndex < nextCount; nextIndex++)
 			{
-				nextPoint = (PatchPoint) ((Transform) next[nextIndex]).GetComponent(typeof(PatchPoint));
+				nextPoint = (PatchPoint) next[nextIndex].GetComponent(typeof(PatchPoint));
 				nextPoint.InitPatchPoint(Index + 1);
 			}
 		}
@@ -166,7 +166,7 @@ public class PatchPoint : MonoBehaviour
 	public virtual void AddCar(Transform NewCar)
 	{
 		AbstractCar car = new AbstractCar();
-		AI a = (AI) ((Transform) NewCar).GetComponent(typeof(AI));
+		AI a = (AI) NewCar.GetComponent(typeof(AI));
 		car.transform = NewCar;
 		car.AIScript = a;
 		tmpCars.Add(car);
@@ -206,7 +206,7 @@ public class PatchPoint : MonoBehaviour
 	{
 		// Points that are not the start and hold no Way do nothing. All tracking runs on
 		// StartPoint.
-		if (! bStart && UnityScript.Lang.Extensions.get_length((System.Array) Way) < 1) return;
+		if (! bStart && UnityScript.Lang.Extensions.get_length(Way) < 1) return;
 		// PlayerCamera reads PlayerSpeed every frame to widen the field of view.
 		if (PlayerRigid) PlayerSpeed = PlayerRigid.velocity.magnitude;
 		if (bStartRace)
@@ -270,7 +270,7 @@ public class PatchPoint : MonoBehaviour
 			way = this.Way;
 			for (wayCount = way.Length; wayIndex < wayCount; wayIndex++)
 			{
-				tmp = (PatchPoint) ((Transform) way[wayIndex]).GetComponent(typeof(PatchPoint));
+				tmp = (PatchPoint) way[wayIndex].GetComponent(typeof(PatchPoint));
 				// Only waypoints near the car's last index are considered. A point on another
 				// stretch of track that happens to be close is therefore never picked.
 				if (CheckPointIndexDelta(cars[carIndex].pointIndex, tmp.Index))
@@ -289,7 +289,7 @@ public class PatchPoint : MonoBehaviour
 			if (locCarPoint.z < 0)
 			{
 				minDistance = 10000;
-				if (UnityScript.Lang.Extensions.get_length((System.Array) newPoint.Next) > 0)
+				if (UnityScript.Lang.Extensions.get_length(newPoint.Next) > 0)
 				{
 					nextIndex = 0;
 					next = newPoint.Next;
@@ -298,7 +298,7 @@ public class PatchPoint : MonoBehaviour
 						dist = Vector3.Distance(cars[carIndex].transform.position, next[nextIndex].position);
 						if (dist >= minDistance) continue;
 						minDistance = dist;
-						newPoint = (PatchPoint) ((Transform) next[nextIndex]).GetComponent(typeof(PatchPoint));
+						newPoint = (PatchPoint) next[nextIndex].GetComponent(typeof(PatchPoint));
 					}
 				}
 				else
@@ -335,7 +335,7 @@ public class PatchPoint : MonoBehaviour
 		int wayCount;
 		for (wayCount = way.Length; wayIndex < wayCount; wayIndex++)
 		{
-			tmp = (PatchPoint) ((Transform) way[wayIndex]).GetComponent(typeof(PatchPoint));
+			tmp = (PatchPoint) way[wayIndex].GetComponent(typeof(PatchPoint));
 			if (CheckPointIndexDelta(PlayerPointIndex, tmp.Index))
 			{
 				dist = Vector3.Distance(PlayerTransform.position, way[wayIndex].position);
@@ -352,7 +352,7 @@ public class PatchPoint : MonoBehaviour
 		if (locPlayerPoint.z < 0)
 		{
 			minDistance = 10000;
-			if (UnityScript.Lang.Extensions.get_length((System.Array) newPoint.Next) > 0)
+			if (UnityScript.Lang.Extensions.get_length(newPoint.Next) > 0)
 			{
 				nextIndex = 0;
 				next = newPoint.Next;
@@ -361,7 +361,7 @@ public class PatchPoint : MonoBehaviour
 					dist = Vector3.Distance(PlayerTransform.position, next[nextIndex].position);
 					if (dist >= minDistance) continue;
 					minDistance = dist;
-					newPoint = (PatchPoint) ((Transform) next[nextIndex]).GetComponent(typeof(PatchPoint));
+					newPoint = (PatchPoint) next[nextIndex].GetComponent(typeof(PatchPoint));
 				}
 			}
 			else
@@ -375,7 +375,7 @@ public class PatchPoint : MonoBehaviour
 		PlayerCurentPoint = newPoint.transform;
 		// PlayerActualPoint is the point after the current one. It wraps to the start point at the
 		// end of the lap.
-		if (UnityScript.Lang.Extensions.get_length((System.Array) newPoint.Next) > 0) PlayerActualPoint = newPoint.Next[0];
+		if (UnityScript.Lang.Extensions.get_length(newPoint.Next) > 0) PlayerActualPoint = newPoint.Next[0];
 		else PlayerActualPoint = PatchPoint.StartPoint.transform;
 		if (DEBUG) Debug.DrawLine(PlayerTransform.position, newPoint.transform.position);
 		// With PatchLength 20, indices 10 to 14 set PlayerHalfLap. The flag stays set until the
@@ -397,7 +397,7 @@ public class PatchPoint : MonoBehaviour
 		}
 		else cars[carIndex].AIScript.WaitPlayer = false;
 		// The total passed to the UI counts every AI car plus the player.
-		if (UICore.UICoreScript) UICore.UICoreScript.SetPlace(PlayerPlace, UnityScript.Lang.Extensions.get_length((System.Array) Cars) + 1);
+		if (UICore.UICoreScript) UICore.UICoreScript.SetPlace(PlayerPlace, UnityScript.Lang.Extensions.get_length(Cars) + 1);
 		if (UICore.UICoreScript) UICore.UICoreScript.ToggleWrongWay(PlayerWrongWay);
 	}
 	

@@ -51,7 +51,7 @@ public class PlayerCamera : MonoBehaviour
 			PlayerCar = CarManager.PlayerCar;
 			// The anchor is the car's child named CameraPivot. Until it is found, Update,
 			// FixedUpdate and LateUpdate leave the camera alone.
-			Anchor = (Transform) PlayerCar.Find("CameraPivot");
+			Anchor = PlayerCar.Find("CameraPivot");
 		}
 	}
 	

@@ -219,8 +219,8 @@ public class UICore : MonoBehaviour
     /// </summary>
     public virtual void Awake()
     {
-        MusicSource = ((AudioSource)((Component)transform).GetComponent(typeof(AudioSource)));
-        UnityEngine.Object.DontDestroyOnLoad(((Component)transform).gameObject);
+        MusicSource = (AudioSource)transform.GetComponent(typeof(AudioSource));
+        UnityEngine.Object.DontDestroyOnLoad(gameObject);
         UICoreScript = this;
         UICoreTransform = transform;
         PlayerPlace = 5;
@@ -260,103 +260,103 @@ public class UICore : MonoBehaviour
     {
         Children.Add(target);
 
-        if (((UnityEngine.Object)(target)).name == "CarDraft" && !CarDraft)
-            CarDraft = ((Component)target).gameObject;
+        if (target.name == "CarDraft" && !CarDraft)
+            CarDraft = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "RaceUI" && !RaceUI)
-            RaceUI = ((Component)target).gameObject;
+        if (target.name == "RaceUI" && !RaceUI)
+            RaceUI = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "StartNumGo" && !StartNumGo)
-            StartNumGo = ((Component)target).gameObject;
+        if (target.name == "StartNumGo" && !StartNumGo)
+            StartNumGo = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "StartNum1" && !StartNum1)
-            StartNum1 = ((Component)target).gameObject;
+        if (target.name == "StartNum1" && !StartNum1)
+            StartNum1 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "StartNum2" && !StartNum2)
-            StartNum2 = ((Component)target).gameObject;
+        if (target.name == "StartNum2" && !StartNum2)
+            StartNum2 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "StartNum3" && !StartNum3)
-            StartNum3 = ((Component)target).gameObject;
+        if (target.name == "StartNum3" && !StartNum3)
+            StartNum3 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "LapNum1" && !LapNum1)
-            LapNum1 = ((Component)target).gameObject;
+        if (target.name == "LapNum1" && !LapNum1)
+            LapNum1 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "LapNum2" && !LapNum2)
-            LapNum2 = ((Component)target).gameObject;
+        if (target.name == "LapNum2" && !LapNum2)
+            LapNum2 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "LapNum3" && !LapNum3)
-            LapNum3 = ((Component)target).gameObject;
+        if (target.name == "LapNum3" && !LapNum3)
+            LapNum3 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "LapNumLast" && !LapNumLast)
-            LapNumLast = ((Component)target).gameObject;
+        if (target.name == "LapNumLast" && !LapNumLast)
+            LapNumLast = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WrongWayBar" && !WrongWayBar)
-            WrongWayBar = ((Component)target).gameObject;
+        if (target.name == "WrongWayBar" && !WrongWayBar)
+            WrongWayBar = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "OutOfTrackBar" && !OutOfTrackBar)
-            OutOfTrackBar = ((Component)target).gameObject;
+        if (target.name == "OutOfTrackBar" && !OutOfTrackBar)
+            OutOfTrackBar = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "FinishBar" && !FinishBar)
-            FinishBar = ((Component)target).gameObject;
+        if (target.name == "FinishBar" && !FinishBar)
+            FinishBar = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinMainMenu" && !WinMainMenu)
-            WinMainMenu = ((Component)target).gameObject;
+        if (target.name == "WinMainMenu" && !WinMainMenu)
+            WinMainMenu = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinChampionship" && !WinChampionship)
-            WinChampionship = ((Component)target).gameObject;
+        if (target.name == "WinChampionship" && !WinChampionship)
+            WinChampionship = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinSingleRace" && !WinSingleRace)
-            WinSingleRace = ((Component)target).gameObject;
+        if (target.name == "WinSingleRace" && !WinSingleRace)
+            WinSingleRace = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinGarage" && !WinGarage)
-            WinGarage = ((Component)target).gameObject;
+        if (target.name == "WinGarage" && !WinGarage)
+            WinGarage = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinPause" && !WinPause)
-            WinPause = ((Component)target).gameObject;
+        if (target.name == "WinPause" && !WinPause)
+            WinPause = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinProfile" && !WinProfile)
-            WinProfile = ((Component)target).gameObject;
+        if (target.name == "WinProfile" && !WinProfile)
+            WinProfile = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinStats" && !WinStats)
-            WinStats = ((Component)target).gameObject;
+        if (target.name == "WinStats" && !WinStats)
+            WinStats = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinLoading" && !WinLoading)
-            WinLoading = ((Component)target).gameObject;
+        if (target.name == "WinLoading" && !WinLoading)
+            WinLoading = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "WinSettings" && !WinSettings)
-            WinSettings = ((Component)target).gameObject;
+        if (target.name == "WinSettings" && !WinSettings)
+            WinSettings = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "IcoCup1" && !IcoCup1)
-            IcoCup1 = ((Component)target).gameObject;
+        if (target.name == "IcoCup1" && !IcoCup1)
+            IcoCup1 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "IcoCup2" && !IcoCup2)
-            IcoCup2 = ((Component)target).gameObject;
+        if (target.name == "IcoCup2" && !IcoCup2)
+            IcoCup2 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "IcoCup3" && !IcoCup3)
-            IcoCup3 = ((Component)target).gameObject;
+        if (target.name == "IcoCup3" && !IcoCup3)
+            IcoCup3 = target.gameObject;
 
-        if (((UnityEngine.Object)(target)).name == "IcoCup4" && !IcoCup4)
-            IcoCup4 = ((Component)target).gameObject;
+        if (target.name == "IcoCup4" && !IcoCup4)
+            IcoCup4 = target.gameObject;
 
         // Label fields take the UILabel component of the matching object, so a match without that
         // component leaves the field null and a later object with the same name can still fill it.
-        if (((UnityEngine.Object)(target)).name == "LapLabel" && !LapLabel)
-            LapLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "LapLabel" && !LapLabel)
+            LapLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
-        if (((UnityEngine.Object)(target)).name == "PlaceLabel" && !PlaceLabel)
-            PlaceLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "PlaceLabel" && !PlaceLabel)
+            PlaceLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
-        if (((UnityEngine.Object)(target)).name == "BestLapTimeLabel" && !BestLapTimeLabel)
-            BestLapTimeLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "BestLapTimeLabel" && !BestLapTimeLabel)
+            BestLapTimeLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
-        if (((UnityEngine.Object)(target)).name == "RaceTimeLabel" && !RaceTimeLabel)
-            RaceTimeLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "RaceTimeLabel" && !RaceTimeLabel)
+            RaceTimeLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
-        if (((UnityEngine.Object)(target)).name == "StatsLapTimeLabel" && !StatsLapTimeLabel)
-            StatsLapTimeLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "StatsLapTimeLabel" && !StatsLapTimeLabel)
+            StatsLapTimeLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
-        if (((UnityEngine.Object)(target)).name == "StatsRaceTimeLabel" && !StatsRaceTimeLabel)
-            StatsRaceTimeLabel = ((UILabel)((Component)target).GetComponent(typeof(UILabel)));
+        if (target.name == "StatsRaceTimeLabel" && !StatsRaceTimeLabel)
+            StatsRaceTimeLabel = (UILabel)target.GetComponent(typeof(UILabel));
 
         // Recursion visits children after the parent, so a parent with a matching name takes
         // precedence over a descendant with the same name.
@@ -459,7 +459,7 @@ public class UICore : MonoBehaviour
 
     public virtual void ToggleFreeCamera(bool state)
     {
-        bFreeCamera = (bool) state;
+        bFreeCamera = state;
     }
 
     /// <summary>
@@ -536,13 +536,13 @@ public class UICore : MonoBehaviour
     /// </summary>
     public virtual void RefreshSlots()
     {
-        if (Extensions.get_length((System.Array)(saveData.RaceSlots)) > 0)
+        if (Extensions.get_length(saveData.RaceSlots) > 0)
         {
             AbstractRaceSlot[] aRaceSlot = saveData.RaceSlots;
 
             for (int i=0; i < aRaceSlot.Length; i++)
             {
-                print(RuntimeServices.op_Addition("RefreshSlots: Children=", Extensions.get_length((System.Array)(saveData.RaceSlots))));
+                print(RuntimeServices.op_Addition("RefreshSlots: Children=", Extensions.get_length(saveData.RaceSlots)));
 
                 foreach (Transform a in Children)
                 {
@@ -553,20 +553,20 @@ public class UICore : MonoBehaviour
                         print(RuntimeServices.op_Addition("RefreshSlots: Enable ", a.name));
                         a.gameObject.SetActive(true);
 
-                        UIButtonRace _uiButton = ((UIButtonRace)((Component)a).GetComponent(typeof(UIButtonRace)));
+                        UIButtonRace _uiButton = (UIButtonRace)a.GetComponent(typeof(UIButtonRace));
 
                         if (_uiButton){
                             _uiButton.CurentPlace = aRaceSlot[i].CurentPlace;
 
-                            if (((int)(aRaceSlot[i].CurentPlace)) < 4 && Extensions.get_length((System.Array)(_uiButton.CurRaceSettings.Price3)) > 0)
+                            if (aRaceSlot[i].CurentPlace < 4 && Extensions.get_length(_uiButton.CurRaceSettings.Price3) > 0)
                                 foreach (var item in _uiButton.CurRaceSettings.Price3)
                                     item.SetActive(true);
 
-                            if (((int)(aRaceSlot[i].CurentPlace)) < 3 && Extensions.get_length((System.Array)(_uiButton.CurRaceSettings.Price2)) > 0)
+                            if (aRaceSlot[i].CurentPlace < 3 && Extensions.get_length(_uiButton.CurRaceSettings.Price2) > 0)
                                 foreach (var item in _uiButton.CurRaceSettings.Price2)
                                     item.SetActive(true);
 
-                            if (((int)(aRaceSlot[i].CurentPlace)) < 2 && Extensions.get_length((System.Array)(_uiButton.CurRaceSettings.Price1)) > 0)
+                            if (aRaceSlot[i].CurentPlace < 2 && Extensions.get_length(_uiButton.CurRaceSettings.Price1) > 0)
                                 foreach (var item in _uiButton.CurRaceSettings.Price1)
                                     item.SetActive(true);
                         }
@@ -594,7 +594,7 @@ public class UICore : MonoBehaviour
         // applied.
         yield return null;
 
-        if (Extensions.get_length((System.Array)(saveData.GarageSlots)) > 0)
+        if (Extensions.get_length(saveData.GarageSlots) > 0)
         {
             AbstractGarageSlot[] aGarageSlot = saveData.GarageSlots;
 
@@ -614,7 +614,7 @@ public class UICore : MonoBehaviour
             }
         }
 
-        ((Component)transform).BroadcastMessage("UpdateSlot");
+        transform.BroadcastMessage("UpdateSlot");
         yield return null;
 
         if (CarDraft)
@@ -713,7 +713,7 @@ public class UICore : MonoBehaviour
 
         // Halves the music volume; with MusicVolume 0.5 the results music plays at 0.25 until
         // another screen restores it.
-        MusicSource.volume = (float)(MusicVolume * 0.5f);
+        MusicSource.volume = MusicVolume * 0.5f;
 
         // Waits half a second of scaled time while the time scale is still 1 from CloseAll, then
         // freezes the game behind the results screen.
@@ -738,7 +738,7 @@ public class UICore : MonoBehaviour
 
         if (bChampionship && WinChampionship)
         {
-            ((Component)this).gameObject.SendMessage("analyticLevelDone", CurRaceSettings.TransformName);
+            gameObject.SendMessage("analyticLevelDone", CurRaceSettings.TransformName);
             StartCoroutine(OpenChampionship());
         }
         else if (WinSingleRace)
@@ -830,9 +830,9 @@ public class UICore : MonoBehaviour
     /// </summary>
     public virtual void SetRaceTime(float CurTime)
     {
-        int a = ((int)(Mathf.FloorToInt(CurTime / 60)));
-        int b = ((int)(Mathf.FloorToInt(CurTime - a * 60)));
-        int c = ((int)(Mathf.FloorToInt((CurTime - a * 60 - b) * 100)));
+        int a = Mathf.FloorToInt(CurTime / 60);
+        int b = Mathf.FloorToInt(CurTime - a * 60);
+        int c = Mathf.FloorToInt((CurTime - a * 60 - b) * 100);
         string x = RuntimeServices.op_Addition(string.Empty, a);
         string y = RuntimeServices.op_Addition(string.Empty, b);
         string z = RuntimeServices.op_Addition(string.Empty, c);
@@ -856,9 +856,9 @@ public class UICore : MonoBehaviour
     /// </summary>
     public virtual void SetLapTime(float CurTime)
     {
-        int a = ((int)(Mathf.FloorToInt(CurTime / 60)));
-        int b = ((int)(Mathf.FloorToInt(CurTime - a * 60)));
-        int c = ((int)(Mathf.FloorToInt((CurTime - a * 60 - b) * 100)));
+        int a = Mathf.FloorToInt(CurTime / 60);
+        int b = Mathf.FloorToInt(CurTime - a * 60);
+        int c = Mathf.FloorToInt((CurTime - a * 60 - b) * 100);
         string x = RuntimeServices.op_Addition(string.Empty, a);
         string y = RuntimeServices.op_Addition(string.Empty, b);
         string z = RuntimeServices.op_Addition(string.Empty, c);
@@ -888,8 +888,7 @@ public class UICore : MonoBehaviour
                 return;
         }
         
-        Array _a = new Array();
-        _a = ((Array)GarageButtons);
+        Array _a = GarageButtons;
         _a.Add(NewButt);
         GarageButtons = ((UIButtonGarage[])_a.ToBuiltin(typeof(UIButtonGarage)));
     }
@@ -951,7 +950,7 @@ public class UICore : MonoBehaviour
     /// </summary>
     public virtual void StartRace()
     {
-        ((Component)this).gameObject.SendMessage("analyticLevelStart", CurRaceSettings.TransformName);
+        gameObject.SendMessage("analyticLevelStart", CurRaceSettings.TransformName);
         Cursor.visible = false;
         Application.LoadLevel(CurRaceSettings.Track);
         StartCoroutine(setRaceSettings());
@@ -1054,7 +1053,7 @@ public class UICore : MonoBehaviour
 
         MusicIndex += 1;
 
-        if (MusicIndex >= Extensions.get_length((System.Array)(MusicTracks)))
+        if (MusicIndex >= Extensions.get_length(MusicTracks))
             MusicIndex = 1;
     }
 
@@ -1073,12 +1072,12 @@ public class UICore : MonoBehaviour
 
         bool _found = false;
 
-        for (int i = 0; i < Extensions.get_length((System.Array)(saveData.RaceSlots)); i++)
+        for (int i = 0; i < Extensions.get_length(saveData.RaceSlots); i++)
         {
             if (saveData.RaceSlots[i].TransformName == TransformName)
             {
                 _found = true;
-                if (((bool)(saveData.RaceSlots[i].CurentPlace > CurentPlace)))
+                if (saveData.RaceSlots[i].CurentPlace > CurentPlace)
                     saveData.RaceSlots[i].CurentPlace = CurentPlace;
             }
         }
@@ -1090,8 +1089,7 @@ public class UICore : MonoBehaviour
             temp.TransformName = TransformName;
             // The array is copied into a UnityScript Array, the slot appended, and the result
             // converted back to a typed array.
-            Array _a = new Array();
-            _a = ((Array)(saveData.RaceSlots));
+            Array _a = saveData.RaceSlots;
             _a.Add(temp);
             saveData.RaceSlots = ((AbstractRaceSlot[])_a.ToBuiltin(typeof(AbstractRaceSlot)));
         }
@@ -1109,7 +1107,7 @@ public class UICore : MonoBehaviour
 
         bool _found = false;
 
-        for (int i = 0; i < Extensions.get_length((System.Array)(saveData.GarageSlots)); i++)
+        for (int i = 0; i < Extensions.get_length(saveData.GarageSlots); i++)
         {
             if (saveData.GarageSlots[i].TransformName == TransformName)
             {
@@ -1123,8 +1121,7 @@ public class UICore : MonoBehaviour
             AbstractGarageSlot temp = new AbstractGarageSlot();
             temp.isActive = isActive;
             temp.TransformName = TransformName;
-            Array _a = new Array();
-            _a = ((Array)(saveData.GarageSlots));
+            Array _a = saveData.GarageSlots;
             _a.Add(temp);
             saveData.GarageSlots = ((AbstractGarageSlot[])_a.ToBuiltin(typeof(AbstractGarageSlot)));
         }
@@ -1192,7 +1189,7 @@ public class UICore : MonoBehaviour
             fileContents = reader.ReadToEnd();
             reader.Close();
 
-            if (fileContents.ToString() != string.Empty)
+            if (fileContents != string.Empty)
             {
 
                 System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(SaveData));

@@ -32,7 +32,7 @@ public class UINitro : MonoBehaviour {
 				Car.SetValues(UICore.UICoreScript.saveData.PlayerCar);
 		}
 		if(CarRigid) {
-			if((bool)Tip)
+			if(Tip)
 				Tip.SetActive(IsReady);
 			if(Input.GetButton ("ToggleNitro") && IsReady) {
 				CurValue -= Time.deltaTime;
