@@ -255,7 +255,4 @@ public class AI : MonoBehaviour {
 			}
 		
 	}
-	
-	public virtual void Main () {
-}
 }

@@ -19,7 +19,4 @@ public class AutoDisable : MonoBehaviour {
 			gameObject.SetActive(false);
 		}
 	}
-	
-	public virtual void Main () {
-}
 }

@@ -122,7 +122,4 @@ public class CarManager : MonoBehaviour {
 		target.SendMessage("SetSteerHelperStr", Car.SteerHelperStr);
 		target.SendMessage("SetWheelStiffness", Car.WheelStiffness);
 	}
-	
-	public virtual void Main () {
-}
 }

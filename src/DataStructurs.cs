@@ -247,10 +247,6 @@ public class ColorManager : MonoBehaviour {
 		rend.material.SetColor("_Color_G",tmpColors.Color2);
 		rend.material.SetColor("_Color_B",tmpColors.Color3);
 	}
-	
-	public virtual void Main () {
-
-}
 }
 
 public enum GAType {

@@ -19,7 +19,4 @@ public class DirectionArrow : MonoBehaviour {
 		}
 
 	}
-
-	public virtual void Main () {
-}
 }

@@ -12,7 +12,4 @@ public class NitroFX : MonoBehaviour {
 	public virtual void ToggleNitroFX (bool enabled) {
 		FX.SetActive(enabled);
 	}
-	
-	public virtual void Main () {
-}
 }

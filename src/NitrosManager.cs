@@ -30,7 +30,4 @@ public class NitrosManager : MonoBehaviour {
 			}
 		}
 	}
-	
-	public virtual void Main () {
-}
 }

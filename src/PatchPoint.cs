@@ -108,9 +108,8 @@ public class PatchPoint : MonoBehaviour
 			Vector3 groundPos = transform.position;
 			groundPos.y = hit.point.y;
 			transform.position = groundPos;
-			float raisedY = transform.position.y + 0.5f;
 			Vector3 raisedPos = transform.position;
-			raisedPos.y = raisedY;
+			raisedPos.y = transform.position.y + 0.5f;
 			transform.position = raisedPos;
 		}
 		if (UICore.UICoreScript) UICore.UICoreScript.SetLap(1, PatchPoint.StartPoint.Laps);
@@ -324,12 +323,10 @@ public class PatchPoint : MonoBehaviour
 		Transform oldPoint = PlayerCurentPoint;
 		float minDistance = 10000;
 		float dist;
-		dist = default(float);
 		PatchPoint tmp = null;
 		// Defaults to StartPoint if no waypoint falls inside the index window.
 		PatchPoint newPoint = StartPoint;
 		Vector3 locPlayerPoint;
-		locPlayerPoint = default(Vector3);
 		int wayIndex = 0;
 		Transform[] way = this.Way;
 		int wayCount;
@@ -514,9 +511,8 @@ public class PatchPoint : MonoBehaviour
 		if (Target == PlayerTransform)
 		{
 			PlayerTransform.position = PlayerCurentPoint.position;
-			float raisedY = PlayerTransform.position.y + 0.5f;
 			Vector3 raisedPos = PlayerTransform.position;
-			raisedPos.y = raisedY;
+			raisedPos.y = PlayerTransform.position.y + 0.5f;
 			PlayerTransform.position = raisedPos;
 			PlayerTransform.rotation = PlayerCurentPoint.rotation;
 			if (UICore.UICoreScript) UICore.UICoreScript.ShowOutOfTrack();

@@ -40,9 +40,8 @@ public class UIPopUp : MonoBehaviour {
 		if (Type == PopUpType.Stats){
 			// Background height grows with each row. With the defaults, YSize 3 gives 3*36+16 =
 			// 124.
-			var temp = YSize * YSizeStep + YSizeBase;
 			var backScale = Back.localScale;
-			backScale.y = temp;
+			backScale.y = YSize * YSizeStep + YSizeBase;
 			Back.localScale = backScale;
 			// Only YSize values 1 to 3 change visibility, and bar 0 is never toggled.
 			if(StatBars.Length > 0){

@@ -27,7 +27,6 @@ public class UIStatBar : MonoBehaviour {
 	/// </summary>
 	public virtual void Set (AbstractPlayerCar CurStats) {
 		if(UICore.UICoreScript){
-			var val = 0f;
 			var max = 0.0f;
 			var min = 0.0f;
 			var delt = 0.0f;
@@ -63,8 +62,7 @@ public class UIStatBar : MonoBehaviour {
 			}
 			// For example, a max speed of 150 with a minimum of 100 and a delta of 100 gives 0.5,
 			// and a value equal to the minimum gives an empty bar.
-			val = (max-min)/delt;
-			Slider.sliderValue = val;
+			Slider.sliderValue = (max-min)/delt;
 		}
 	}
 }
