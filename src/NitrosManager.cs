@@ -16,7 +16,7 @@ public class NitrosManager : MonoBehaviour {
 		UpdateNitro(0);
 	}
 
-	public virtual void UpdateNitro(System.Int32 index){
+	public virtual void UpdateNitro(int index){
 		index = Mathf.Clamp(index, 0, Nitros.Length - 1);
 		
 

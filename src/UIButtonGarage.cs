@@ -58,26 +58,26 @@ public class UIButtonGarage : MonoBehaviour {
 		if (UIPopUp.PopUpStats && ActionType != GAType.SetPaint && ActionType != GAType.SetColor){
 			UIPopUp.PopUpStats.gameObject.SetActive(true);
 			if (ActionType == GAType.SetCar){
-				UIPopUp.PopUpStats.Label.text = ((("Speed:\\n" + "Acceleration:\\n") + "Controls:"));
+				UIPopUp.PopUpStats.Label.text = "Speed:\\n" + "Acceleration:\\n" + "Controls:";
 				UIPopUp.PopUpStats.YSize = 3;
 				UIPopUp.PopUpStats.StatBars[0].StatsType = StatType.Speed;
 				UIPopUp.PopUpStats.StatBars[1].StatsType = StatType.Accel;
 				UIPopUp.PopUpStats.StatBars[2].StatsType = StatType.Control;
 			}
 			if (ActionType == GAType.SetBase){
-				UIPopUp.PopUpStats.Label.text = (("Speed:\\n" + "Acceleration:"));
+				UIPopUp.PopUpStats.Label.text = "Speed:\\n" + "Acceleration:";
 				UIPopUp.PopUpStats.YSize = 2;
 				UIPopUp.PopUpStats.StatBars[0].StatsType = StatType.Speed;
 				UIPopUp.PopUpStats.StatBars[1].StatsType = StatType.Accel;
 			}
 			if (ActionType == GAType.SetWheels){
-				UIPopUp.PopUpStats.Label.text = (("Controls:\\n" + "Friction:"));
+				UIPopUp.PopUpStats.Label.text = "Controls:\\n" + "Friction:";
 				UIPopUp.PopUpStats.YSize = 2;
 				UIPopUp.PopUpStats.StatBars[0].StatsType = StatType.Control;
 				UIPopUp.PopUpStats.StatBars[1].StatsType = StatType.Friction;
 			}
 			if (ActionType == GAType.SetNitro){
-				UIPopUp.PopUpStats.Label.text = (("Bust:\\n" + "Capacity:"));
+				UIPopUp.PopUpStats.Label.text = "Bust:\\n" + "Capacity:";
 				UIPopUp.PopUpStats.YSize = 2;
 				UIPopUp.PopUpStats.StatBars[0].StatsType = StatType.NBust;
 				UIPopUp.PopUpStats.StatBars[1].StatsType = StatType.NCapacity;

@@ -890,7 +890,7 @@ public class UICore : MonoBehaviour
         
         Array _a = GarageButtons;
         _a.Add(NewButt);
-        GarageButtons = ((UIButtonGarage[])_a.ToBuiltin(typeof(UIButtonGarage)));
+        GarageButtons = (UIButtonGarage[])_a.ToBuiltin(typeof(UIButtonGarage));
     }
 
     /// <summary>
@@ -1091,7 +1091,7 @@ public class UICore : MonoBehaviour
             // converted back to a typed array.
             Array _a = saveData.RaceSlots;
             _a.Add(temp);
-            saveData.RaceSlots = ((AbstractRaceSlot[])_a.ToBuiltin(typeof(AbstractRaceSlot)));
+            saveData.RaceSlots = (AbstractRaceSlot[])_a.ToBuiltin(typeof(AbstractRaceSlot));
         }
 
         Save();
@@ -1123,7 +1123,7 @@ public class UICore : MonoBehaviour
             temp.TransformName = TransformName;
             Array _a = saveData.GarageSlots;
             _a.Add(temp);
-            saveData.GarageSlots = ((AbstractGarageSlot[])_a.ToBuiltin(typeof(AbstractGarageSlot)));
+            saveData.GarageSlots = (AbstractGarageSlot[])_a.ToBuiltin(typeof(AbstractGarageSlot));
         }
 
         Save();
@@ -1204,7 +1204,7 @@ public class UICore : MonoBehaviour
                 readerSettings.ProhibitDtd = true;
                 readerSettings.XmlResolver = null;
 
-                _LoadData = ((SaveData)(xs.Deserialize(System.Xml.XmlReader.Create(memoryStream, readerSettings))));
+                _LoadData = (SaveData)xs.Deserialize(System.Xml.XmlReader.Create(memoryStream, readerSettings));
 
                 Debug.Log("File Read: progress.xml");
             }

@@ -27,42 +27,42 @@ public class UIStatBar : MonoBehaviour {
 	/// </summary>
 	public virtual void Set (AbstractPlayerCar CurStats) {
 		if(UICore.UICoreScript){
-			var max = 0.0f;
+			var value = 0.0f;
 			var min = 0.0f;
 			var delt = 0.0f;
 			if(StatsType == StatType.Speed){
-				max = CurStats.MaxSpeed;
+				value = CurStats.MaxSpeed;
 				min = UICore.UICoreScript.StatsMin.MaxSpeed;
 				delt = UICore.UICoreScript.StatsDelta.MaxSpeed;
 			}
 			if(StatsType == StatType.Accel){
-				max = CurStats.MaxTorque;
+				value = CurStats.MaxTorque;
 				min = UICore.UICoreScript.StatsMin.MaxTorque;
 				delt = UICore.UICoreScript.StatsDelta.MaxTorque;
 			}
 			if(StatsType == StatType.Control){
-				max = CurStats.SteerHelperStr;
+				value = CurStats.SteerHelperStr;
 				min = UICore.UICoreScript.StatsMin.SteerHelperStr;
 				delt = UICore.UICoreScript.StatsDelta.SteerHelperStr;
 			}
 			if(StatsType == StatType.Friction){
-				max = CurStats.WheelStiffness;
+				value = CurStats.WheelStiffness;
 				min = UICore.UICoreScript.StatsMin.WheelStiffness;
 				delt = UICore.UICoreScript.StatsDelta.WheelStiffness;
 			}
 			if(StatsType == StatType.NBust){
-				max = CurStats.NitroBust;
+				value = CurStats.NitroBust;
 				min = UICore.UICoreScript.StatsMin.NitroBust;
 				delt = UICore.UICoreScript.StatsDelta.NitroBust;
 			}
 			if(StatsType == StatType.NCapacity){
-				max = CurStats.NitroCapacity;
+				value = CurStats.NitroCapacity;
 				min = UICore.UICoreScript.StatsMin.NitroCapacity;
 				delt = UICore.UICoreScript.StatsDelta.NitroCapacity;
 			}
 			// For example, a max speed of 150 with a minimum of 100 and a delta of 100 gives 0.5,
 			// and a value equal to the minimum gives an empty bar.
-			Slider.sliderValue = (max-min)/delt;
+			Slider.sliderValue = (value-min)/delt;
 		}
 	}
 }
